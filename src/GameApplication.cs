@@ -621,7 +621,7 @@ public class GameApplication : MonoBehaviour
         }
         if (jc.ContainsKey("DecrypeKey"))
         {
-            ResourceConstant.CryptoKey = jc["CryptoKey"].ToString();
+            ResourceConstant.CryptoKey = jc["DecrypeKey"].ToString();
         }
         if (jc.ContainsKey("LogViewReporter"))
         {
@@ -1118,26 +1118,3 @@ public class GameApplication : MonoBehaviour
     #endregion
 }
 #endregion
-
-public enum HotFixType
-{
-    /// <summary>
-    /// 使用反射方式
-    /// </summary>
-    Reflector,
-    /// <summary>
-    /// 使用ILRunTime 方式
-    /// </summary>
-    ILRunTime,
-    /// <summary>
-    /// 使用 cecil 方式
-    /// </summary>
-    LuaSharp,
-}
-
-public enum ResourceLoadMode
-{
-    Start,
-    Prepare,
-    OnDemand,
-}

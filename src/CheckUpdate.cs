@@ -10,8 +10,6 @@ using UnityEngine.Networking;
 using UnityEngine.Events;
 using GameModel.Utility;
 using Debugger = GameUtility.Debugger;
-using ResourceManager = GameModel.Utility.ResourceManager;
-using UnloadLevel = GameModel.Utility.UnloadLevel;
 
 
 public class FileSpec

@@ -23,6 +23,8 @@ public class CoroutineWrap
     /// </summary>
     public List<Action> OverCoroutines = new List<Action>();
 
+    private List<Coroutine> running = new List<Coroutine>();
+
     /// <summary>
     /// 构造
     /// </summary>
@@ -41,7 +43,7 @@ public class CoroutineWrap
         // 2.5 s, not at 3.5 s.
         for (int i = 0, length = times.Count; i < length; i++)
         {
-            CoroutineManager.StartCoroutine(Coroutine(i));
+            running.Add(CoroutineManager.StartCoroutine(Coroutine(i)));
         }
     }
 
@@ -50,10 +52,8 @@ public class CoroutineWrap
     /// </summary>
     public void Stop()
     {
-        for (int i = 0, length = times.Count; i < length; i++)
-        {
-            GameApplication.Instance.StopCoroutine(Coroutine(i));
-        }
+        running.ForEach(CoroutineManager.StopCoroutine);
+        running.Clear();
     }
 
     /// <summary>

@@ -727,13 +727,11 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
                         }
                         else if (dic.FieldType == typeof(double))
                         {
-                            // Unboxing casts need the boxed value to already be of exactly that
-                            // type.
-                            val = (double)val;
+                            val = Convert.ToDouble(val);
                         }
                         else if (dic.FieldType == typeof(float))
                         {
-                            val = (float)val;
+                            val = Convert.ToSingle(val);
                         }
                         else
                         {

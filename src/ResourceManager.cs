@@ -43,3 +43,13 @@ public static class ResourceManager
         Loader.UnloadAll();
     }
 }
+
+/// <summary>
+/// When a loaded bundle may be released: UnloadAll releases every level except Never.
+/// </summary>
+public enum UnloadLevel
+{
+    Default,
+    InGame,
+    Never,
+}

@@ -1,0 +1,98 @@
+// Stand-in for the project's ILRuntime adaptors and value type binders (the module runs natively, so its objects are already CLR objects).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using ILRuntime.Runtime.Enviorment;
+using ILRuntime.Runtime.Intepreter;
+using AppDomain = ILRuntime.Runtime.Enviorment.AppDomain;
+
+public class MonoBehaviourAdapter : CrossBindingAdaptor
+{
+    public override Type BaseCLRType
+    {
+        get { return typeof(MonoBehaviour); }
+    }
+
+    public override Type AdaptorType
+    {
+        get { return typeof(MonoBehaviour); }
+    }
+
+    public override object CreateCLRInstance(AppDomain appdomain, ILTypeInstance instance)
+    {
+        return instance.CLRInstance;
+    }
+}
+
+public class CoroutineAdapter : CrossBindingAdaptor
+{
+    public override Type BaseCLRType
+    {
+        get { return typeof(IEnumerator<object>); }
+    }
+
+    public override Type AdaptorType
+    {
+        get { return typeof(IEnumeratorObjectAdaptor.Adaptor); }
+    }
+
+    public override object CreateCLRInstance(AppDomain appdomain, ILTypeInstance instance)
+    {
+        return new IEnumeratorObjectAdaptor.Adaptor(appdomain, instance);
+    }
+}
+
+public static class IEnumeratorObjectAdaptor
+{
+    public class Adaptor : IEnumerator<object>
+    {
+        readonly ILTypeInstance instance;
+
+        public Adaptor(AppDomain appdomain, ILTypeInstance instance)
+        {
+            this.instance = instance;
+        }
+
+        IEnumerator Target
+        {
+            get { return (IEnumerator)instance.CLRInstance; }
+        }
+
+        public object Current
+        {
+            get { return Target.Current; }
+        }
+
+        public bool MoveNext()
+        {
+            return Target.MoveNext();
+        }
+
+        public void Reset()
+        {
+            Target.Reset();
+        }
+
+        public void Dispose()
+        {
+            var disposable = instance.CLRInstance as IDisposable;
+            if (disposable != null)
+            {
+                disposable.Dispose();
+            }
+        }
+    }
+}
+
+public class Vector3Binder : ValueTypeBinder<Vector3>
+{
+}
+
+public class QuaternionBinder : ValueTypeBinder<Quaternion>
+{
+}
+
+public class Vector2Binder : ValueTypeBinder<Vector2>
+{
+}

@@ -1,0 +1,163 @@
+// Stand-in for Lean Touch's Lean.Touch.LeanTouch (asset not available here): turns the mouse of the Input stand-in into one finger.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Lean.Touch
+{
+    public class LeanTouch : MonoBehaviour
+    {
+        const int MouseFingerIndex = -1;
+
+        public static List<LeanFinger> Fingers = new List<LeanFinger>();
+        static List<LeanFinger> InactiveFingers = new List<LeanFinger>();
+
+        public static event Action<LeanFinger> OnFingerDown;
+        public static event Action<LeanFinger> OnFingerSet;
+        public static event Action<LeanFinger> OnFingerUp;
+        public static event Action<LeanFinger> OnFingerTap;
+        public static event Action<LeanFinger> OnFingerSwipe;
+        public static event Action<List<LeanFinger>> OnGesture;
+
+        // Longest press (seconds) that still counts as a tap, and the longest gap between taps of one TapCount.
+        public float TapThreshold = 0.2f;
+        // Pixels a press may move and still be a tap; a quick press moving further is a swipe.
+        public float SwipeThreshold = 50f;
+
+        // No GUI is hit-tested in this engine, so ignoreGuiFingers never removes a finger.
+        public static List<LeanFinger> GetFingers(bool ignoreGuiFingers, int requiredFingerCount, LeanSelectable requiredSelectable)
+        {
+            var fingers = new List<LeanFinger>();
+            if (requiredSelectable != null && requiredSelectable.SelectingFinger != null)
+            {
+                fingers.Add(requiredSelectable.SelectingFinger);
+                return fingers;
+            }
+            fingers.AddRange(Fingers);
+            if (requiredFingerCount > 0 && fingers.Count != requiredFingerCount)
+            {
+                return null;
+            }
+            return fingers;
+        }
+
+        void Update()
+        {
+            var deltaTime = Time.deltaTime;
+            for (int i = Fingers.Count - 1; i >= 0; i--)
+            {
+                var finger = Fingers[i];
+                if (!finger.Set)
+                {
+                    Fingers.RemoveAt(i);
+                    finger.Age = 0f;
+                    InactiveFingers.Add(finger);
+                }
+            }
+            foreach (var finger in InactiveFingers)
+            {
+                finger.Age += deltaTime;
+            }
+            foreach (var finger in Fingers)
+            {
+                finger.LastSet = finger.Set;
+                finger.LastScreenPosition = finger.ScreenPosition;
+                finger.Tap = false;
+                finger.Swipe = false;
+                finger.Age += deltaTime;
+            }
+
+            var mouse = Fingers.Find(f => f.Index == MouseFingerIndex);
+            if (Input.GetMouseButton(0))
+            {
+                var position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+                if (mouse == null)
+                {
+                    mouse = AddFinger(MouseFingerIndex, position);
+                }
+                mouse.Set = true;
+                mouse.ScreenPosition = position;
+            }
+            else if (mouse != null)
+            {
+                mouse.Set = false;
+            }
+
+            foreach (var finger in Fingers)
+            {
+                if (finger.Up)
+                {
+                    if (finger.Age <= TapThreshold && finger.SwipeScreenDelta.magnitude < SwipeThreshold)
+                    {
+                        finger.Tap = true;
+                        finger.TapCount += 1;
+                    }
+                    else
+                    {
+                        finger.TapCount = 0;
+                        finger.Swipe = finger.Age <= TapThreshold;
+                    }
+                }
+            }
+
+            foreach (var finger in Fingers.ToArray())
+            {
+                if (finger.Down && OnFingerDown != null)
+                {
+                    OnFingerDown(finger);
+                }
+                if (finger.Set && OnFingerSet != null)
+                {
+                    OnFingerSet(finger);
+                }
+                if (finger.Up && OnFingerUp != null)
+                {
+                    OnFingerUp(finger);
+                }
+                if (finger.Tap && OnFingerTap != null)
+                {
+                    OnFingerTap(finger);
+                }
+                if (finger.Swipe && OnFingerSwipe != null)
+                {
+                    OnFingerSwipe(finger);
+                }
+            }
+            if (Fingers.Count > 0 && OnGesture != null)
+            {
+                OnGesture(GetFingers(true, 0, null));
+            }
+        }
+
+        LeanFinger AddFinger(int index, Vector2 position)
+        {
+            var finger = InactiveFingers.Find(f => f.Index == index);
+            if (finger != null)
+            {
+                InactiveFingers.Remove(finger);
+                if (finger.Age > TapThreshold)
+                {
+                    finger.TapCount = 0;
+                }
+            }
+            else
+            {
+                finger = new LeanFinger { Index = index };
+            }
+            finger.Age = 0f;
+            finger.LastSet = false;
+            finger.Tap = false;
+            finger.Swipe = false;
+            finger.StartScreenPosition = position;
+            finger.LastScreenPosition = position;
+            finger.ScreenPosition = position;
+            Fingers.Add(finger);
+            return finger;
+        }
+    }
+
+    public class LeanSelectable : MonoBehaviour
+    {
+        public LeanFinger SelectingFinger;
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for Unity's UnityEngine.AI.NavMeshBuildSource and NavMeshBuildSourceShape (engine not available here): plain data.
+namespace UnityEngine.AI
+{
+    public enum NavMeshBuildSourceShape
+    {
+        Mesh = 0,
+        Terrain = 1,
+        Box = 2,
+        Sphere = 3,
+        Capsule = 4,
+        ModifierBox = 5
+    }
+
+    public struct NavMeshBuildSource
+    {
+        public NavMeshBuildSourceShape shape { get; set; }
+        public Object sourceObject { get; set; }
+        public Matrix4x4 transform { get; set; }
+        public Vector3 size { get; set; }
+        public int area { get; set; }
+        public Component component { get; set; }
+    }
+}

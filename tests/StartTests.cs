@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs 1-4: GameApplication from Awake (as example/Program.cs starts it) against stubs/Server.
+public class StartTests : EngineTest
+{
+    [Fact]
+    public void StartFetchesConfigUpdatesAndStartsTheModule()
+    {
+        StartServer();
+        WriteDebugConfig();
+        Program.CreateScene();
+
+        Assert.True(RunUntilOutput("[downloadListInfo]"));
+        Assert.True(Button.Click("downloadButton"));
+        Assert.True(RunUntilOutput("Pong"));
+
+        Assert.True(File.Exists(CachePath("notes/readme.txt")));
+        Assert.True(File.Exists(CachePath("texts/hello.txt")));
+        Assert.False(File.Exists(CachePath("pack.zip")));
+        var names = File.ReadAllLines(CachePath("HotFixList.txt")).Select(l => l.Split(',')[0]).ToList();
+        Assert.Equal(names.Distinct().Count(), names.Count);
+        Assert.Contains("Welcome: Welcome to the game server", Output);
+        Assert.Contains("RawData: 21 bytes: hello from the module", Output);
+    }
+
+    [Fact]
+    public void TooOldClientPromptsForTheUpdateUrl()
+    {
+        StartServer(config => config.Replace("\"MinClientVersion\": 1", "\"MinClientVersion\": 5"));
+        WriteDebugConfig();
+        Program.CreateScene();
+
+        Assert.True(RunUntilOutput("[startErrorText]"));
+        Assert.True(Button.Click("quitButton"));
+        Assert.Contains("[OpenURL] http://127.0.0.1:18180/download", Output);
+    }
+
+    [Fact]
+    public void UnreachableConfigServersEndInARetryPrompt()
+    {
+        WriteDebugConfig();
+        Program.CreateScene();
+
+        Assert.True(RunUntilOutput("[startErrorText]"));
+        Assert.Contains("CheckDownloadClientConfig failhttp://127.0.0.1:18180", Output);
+        StartServer();
+        Assert.True(Button.Click("quitButton"));
+        Assert.True(RunUntilOutput("[downloadListInfo]"));
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void ModuleDispatchesServerMessagesByOpcode(int hotFixType)
+    {
+        StartServer();
+        WriteDebugConfig(",\"DownloadClientConfig\":false,\"ResourceLoadMode\":0,\"HotFixType\":" + hotFixType);
+        var app = Program.CreateScene();
+        var received = new List<object>();
+        app.OnReceiveMessage += (name, parameter) => received.Add(name);
+
+        Assert.True(RunUntilOutput("Pong"));
+        Assert.Contains("Welcome: Welcome to the game server", Output);
+        Assert.Contains("Echo: echo: hello from the module", Output);
+        Assert.Contains("RawData: 21 bytes: hello from the module", Output);
+        if (hotFixType == 1)
+        {
+            Assert.Equal(new object[] { "Welcome", "Echo", "RawData", "Pong" }, received);
+        }
+
+        var info = app.HotFix.CreateInstance("GameModel.PlayerInfo");
+        string login = hotFixType == 1 ? ",\"Login\":1600000000000" : "";
+        app.HotFix.DeserializeObject((System.Json.JsonObject)GameModel.Json.JsonSerializer.Deserialize(
+            "{\"Level\":3,\"Name\":\"ann\",\"Online\":true,\"Job\":2,\"Speed\":1.5,\"Score\":2,\"Gold\":5,\"Missing\":1" + login + "}"), info);
+        var fields = info is ILRuntime.Runtime.Intepreter.ILTypeInstance instance ? instance.Type.ReflectionType : info.GetType();
+        object Field(string name) => fields.GetField(name).GetValue(info);
+        Assert.Equal(3, Field("Level"));
+        Assert.Equal("ann", Field("Name"));
+        Assert.Equal(true, Field("Online"));
+        Assert.Equal("Mage", Field("Job").ToString());
+        Assert.Equal(1.5f, Field("Speed"));
+        Assert.Equal(2.0, Field("Score"));
+        Assert.Equal(5L, Field("Gold"));
+        if (hotFixType == 1)
+        {
+            Assert.Equal(1600000000000L.ConvertFromTimestamp(), Field("Login"));
+        }
+        Assert.Null(app.HotFix.CreateInstance("GameModel.Nothing"));
+    }
+
+    [Fact]
+    public void UnknownOpcodeIsLoggedNotThrown()
+    {
+        WriteDebugConfig(",\"DownloadClientConfig\":false,\"ResourceLoadMode\":0");
+        var app = Program.CreateScene();
+        Assert.True(RunUntil(() => app.HotFix != null && app.HotFix.GameModelVersion != string.Empty));
+
+        Assert.Throws<System.Exception>(() => { app.HotFix.GetProtoObject(1, 99, new byte[0], 0, 0); });
+        app.HotFix.InvokeScriptMethod(new GameModel.Net.ProtoMessage { Opcode = 99 });
+        Assert.Contains("opcode not method", Output);
+    }
+}

@@ -1,4 +1,4 @@
-// Stand-in for the project's ILRuntime adaptors and value type binders (the module runs natively, so its objects are already CLR objects).
+// Stand-in for ILRuntime's cross-binding adaptors and value type binders the client registers (the module runs natively, so its objects are already CLR objects).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -40,7 +40,7 @@ namespace ILRuntime.Runtime.Enviorment
         {
             var bytes = ReadAll(stream);
             var assembly = Assembly.Load(bytes);
-            ModuleDefinition module;
+            ModuleDefinition module = null;
             if (symbol != null)
             {
                 try
@@ -55,10 +55,9 @@ namespace ILRuntime.Runtime.Enviorment
                 catch (Exception e)
                 {
                     UnityEngine.Debug.LogWarning("Symbols not read, loading without them: " + e.Message);
-                    module = ModuleDefinition.ReadModule(new MemoryStream(bytes), new ReaderParameters(ReadingMode.Immediate));
                 }
             }
-            else
+            if (module == null)
             {
                 module = ModuleDefinition.ReadModule(new MemoryStream(bytes), new ReaderParameters(ReadingMode.Immediate));
             }

@@ -37,11 +37,14 @@ public abstract class EngineTest : IDisposable
 
     protected static bool RunUntil(Func<bool> done, double seconds = 15)
     {
+        // At least one frame, so that what other threads posted to the loop runs before the test ends
+        // (xunit waits for posts made through its own context).
         var end = DateTime.Now.AddSeconds(seconds);
-        while (!done() && DateTime.Now < end)
+        do
         {
             EngineLoop.RunFrames(1);
         }
+        while (!done() && DateTime.Now < end);
         return done();
     }
 
@@ -121,14 +124,19 @@ public abstract class EngineTest : IDisposable
         return png;
     }
 
-    public virtual void Dispose()
+    protected static void DestroyScene()
     {
-        StopServer();
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
         {
             UnityEngine.Object.DestroyImmediate(t.gameObject);
         }
         EngineLoop.RunFrames(1);
+    }
+
+    public virtual void Dispose()
+    {
+        StopServer();
+        DestroyScene();
         Console.SetOut(realConsole);
     }
 }

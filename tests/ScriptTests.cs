@@ -15,21 +15,21 @@ public class ScriptTests : EngineTest
     [Fact]
     public void TrafficLogsFormatJsonAndSkipIgnoredCommands()
     {
-        var app = StartLocal();
+        StartServer();
+        WriteDebugConfig(",\"DownloadClientConfig\":false,\"ResourceLoadMode\":0");
+        Program.CreateScene();
         var host = new GameObject("log");
         host.AddComponent<TestShowCommand>();
         host.AddComponent<TestShowNetCommand>();
-        EngineLoop.RunFrames(1);
 
-        app.OnSendMessage("Say", "{\"a\":[1,2]}");
-        app.OnReceiveMessage("Echo", new object[] { "{\"Text\":\"x, y\"}" });
-        app.OnReceiveMessage("Ping", new object[] { "{}" });
-        Assert.Contains("<------- Say:{\"a\":[1,2]} T: ", Output);
-        Assert.Contains("{\n    \"a\": [\n        1,\n        2\n    ]\n}", Output);
-        Assert.Contains("---> Echo:{\"Text\":\"x, y\"}", Output);
-        Assert.Contains("{\n    \"Text\": \"x, y\"\n}", Output);
-        Assert.DoesNotContain("Ping:", Output);
-        Assert.DoesNotContain("Rec<=====Ping", Output);
+        Assert.True(RunUntilOutput("Rec<=====Pong"));
+        Assert.Contains("<------- Say:{\"Text\":\"hello from the module\"} T: ", Output);
+        Assert.Contains("Send=====>Say", Output);
+        Assert.Contains("{\n    \"Text\": \"hello from the module\"\n}", Output);
+        Assert.Contains("---> Echo:{\"Text\":\"echo: hello from the module\"}", Output);
+        Assert.Contains("{\n    \"Text\": \"echo: hello from the module\"\n}", Output);
+        Assert.DoesNotContain("<------- Ping", Output);
+        Assert.DoesNotContain("Send=====>Ping", Output);
     }
 
     [Fact]

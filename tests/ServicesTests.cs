@@ -39,6 +39,32 @@ public class ServicesTests : EngineTest
     }
 
     [Fact]
+    public void FramesSplitAcrossReadsArriveWholeAndInOrder()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 18182);
+        listener.Start();
+        GameModel.Net.SocketClient.GetProtoObject = (id, opcode, data, start, length) => new GameModel.Net.ProtoMessage { ID = id, Opcode = opcode, Data = data, StartIndex = start, Length = length };
+        var client = new GameModel.Net.SocketClient("127.0.0.1", 18182);
+        client.TryConnect();
+        using (var peer = listener.AcceptTcpClient())
+        {
+            var frames = new byte[] { 7, 0, 0, 0, 1, 0, 0, 0, 5, 0, 65, 6, 0, 0, 0, 2, 0, 0, 0, 6, 0 };
+            foreach (var part in new[] { frames.Take(3), frames.Skip(3).Take(9), frames.Skip(12) })
+            {
+                peer.GetStream().Write(part.ToArray());
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.True(RunUntil(() => client.ByteCommands.Count == 2));
+            client.Close();
+        }
+        listener.Stop();
+        var first = client.DequeueCommand();
+        Assert.Equal((short)5, first.Opcode);
+        Assert.Equal((byte)'A', first.Data[first.StartIndex]);
+        Assert.Equal((short)6, client.DequeueCommand().Opcode);
+    }
+
+    [Fact]
     public void PromptsWireTheirButtonsAndMessageBoxShowsNextFrame()
     {
         var app = StartLocal();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,6 +26,11 @@ public class StartTests : EngineTest
         Assert.Equal(names.Distinct().Count(), names.Count);
         Assert.Contains("Welcome: Welcome to the game server", Output);
         Assert.Contains("RawData: 21 bytes: hello from the module", Output);
+
+        DestroyScene();
+        Program.CreateScene();
+        Assert.True(RunUntil(() => Regex.Matches(Output, "Pong").Count == 2));
+        Assert.Single(Regex.Matches(Output, @"\[downloadListInfo\]"));
     }
 
     [Fact]
@@ -93,11 +99,12 @@ public class StartTests : EngineTest
     }
 
     [Fact]
-    public void UnknownOpcodeIsLoggedNotThrown()
+    public void DebugConfigOverridesAndUnknownOpcodesAreLogged()
     {
-        WriteDebugConfig(",\"DownloadClientConfig\":false,\"ResourceLoadMode\":0");
-        var app = Program.CreateScene();
-        Assert.True(RunUntil(() => app.HotFix != null && app.HotFix.GameModelVersion != string.Empty));
+        ResourceConstant.CryptoKey = "stale";
+        var app = StartLocal(",\"DecrypeKey\":\"\",\"DebugLevel\":5");
+        Assert.Equal("", ResourceConstant.CryptoKey);
+        Assert.Equal(5, GameUtility.Debugger.debugLevel);
 
         Assert.Throws<System.Exception>(() => { app.HotFix.GetProtoObject(1, 99, new byte[0], 0, 0); });
         app.HotFix.InvokeScriptMethod(new GameModel.Net.ProtoMessage { Opcode = 99 });

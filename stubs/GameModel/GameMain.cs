@@ -1,5 +1,4 @@
 // Stand-in for the game's hot-fix module (entry point the client runs after loading the module).
-using System;
 using System.Text;
 using UnityEngine;
 using Proto.GameModel;
@@ -20,10 +19,6 @@ namespace GameModel
                 Send(ServerMethod.Say, new TextMessage { Text = "hello from the module" });
                 Send(ServerMethod.Ping, null);
             };
-            app.OnMainSocketDisconnected = () =>
-            {
-                Debug.Log("Game server disconnected");
-            };
             string ip = (string)app.BaseConfig["GameServerIP"];
             int port = (int)app.BaseConfig["GameServerPort"];
             app.TryConnect(ip, port);
@@ -32,10 +27,10 @@ namespace GameModel
 
         static void Send(ServerMethod method, TextMessage message)
         {
-            byte[] body = message == null ? null : Encoding.UTF8.GetBytes(message.Text);
-            GameApplication.Instance.MainSocketClient.Send((short)method, body);
-            if (GameApplication.Instance.OnSendMessage != null)
-                GameApplication.Instance.OnSendMessage(method.ToString(), message);
+            GameApplication app = GameApplication.Instance;
+            app.MainSocketClient.Send((short)method, message == null ? null : Encoding.UTF8.GetBytes(message.Text));
+            if (app.OnSendMessage != null)
+                app.OnSendMessage(method.ToString(), message);
         }
     }
 }

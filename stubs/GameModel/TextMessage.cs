@@ -7,10 +7,6 @@ namespace GameModel
     {
         public string Text;
 
-        public TextMessage()
-        {
-        }
-
         public void ReadFrom(byte[] data, int startIndex, int length)
         {
             Text = Encoding.UTF8.GetString(data, startIndex, length);

@@ -60,15 +60,10 @@ namespace GameServerStub
             }
         }
 
-        // every folder of cdnsrc/ becomes cdn/<folder>.zip (fixed entry times: same content, same md5)
+        // Each cdnsrc/<folder> becomes cdn/<folder>.zip; fixed entry times keep the md5 stable.
         void PackFolders()
         {
-            var src = Path.Combine(dataRoot, "cdnsrc");
-            if (!Directory.Exists(src))
-            {
-                return;
-            }
-            foreach (var dir in Directory.GetDirectories(src))
+            foreach (var dir in Directory.GetDirectories(Path.Combine(dataRoot, "cdnsrc")))
             {
                 var ms = new MemoryStream();
                 using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
@@ -84,14 +79,12 @@ namespace GameServerStub
                         }
                     }
                 }
-                Directory.CreateDirectory(cdnRoot);
                 File.WriteAllBytes(Path.Combine(cdnRoot, Path.GetFileName(dir) + ".zip"), ms.ToArray());
             }
         }
 
         void WriteResourceList()
         {
-            Directory.CreateDirectory(cdnRoot);
             var text = new StringBuilder();
             foreach (var file in Directory.GetFiles(cdnRoot, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
             {
@@ -113,7 +106,6 @@ namespace GameServerStub
                 }
             }
             File.WriteAllText(Path.Combine(cdnRoot, listFiles[2]), Md5(Encoding.UTF8.GetBytes(list)));
-            Console.Write("RemoteResourceList.txt:\n" + list);
         }
 
         static string RelativeName(string root, string file)
@@ -150,26 +142,11 @@ namespace GameServerStub
             int status = 200;
             try
             {
-                byte[] body;
-                if (path == "/api/getclientconfig")
+                var body = path == "/api/getclientconfig" ? Encoding.UTF8.GetBytes(ClientConfig()) : CdnFile(path);
+                if (body == null)
                 {
-                    response.ContentType = "application/json";
-                    body = Encoding.UTF8.GetBytes(ClientConfig());
-                }
-                else if (path == "/download")
-                {
-                    response.ContentType = "text/html; charset=utf-8";
-                    body = Encoding.UTF8.GetBytes("<html><body><h1>Download</h1><p>The newest client is not published on this test server.</p></body></html>");
-                }
-                else
-                {
-                    body = CdnFile(path);
-                    response.ContentType = "application/octet-stream";
-                    if (body == null)
-                    {
-                        status = 404;
-                        body = Encoding.UTF8.GetBytes("not found");
-                    }
+                    status = 404;
+                    body = Encoding.UTF8.GetBytes("not found");
                 }
                 response.StatusCode = status;
                 response.ContentLength64 = body.Length;

@@ -47,40 +47,31 @@ public static class IEnumeratorObjectAdaptor
 {
     public class Adaptor : IEnumerator<object>
     {
-        readonly ILTypeInstance instance;
+        readonly IEnumerator target;
 
         public Adaptor(AppDomain appdomain, ILTypeInstance instance)
         {
-            this.instance = instance;
-        }
-
-        IEnumerator Target
-        {
-            get { return (IEnumerator)instance.CLRInstance; }
+            target = (IEnumerator)instance.CLRInstance;
         }
 
         public object Current
         {
-            get { return Target.Current; }
+            get { return target.Current; }
         }
 
         public bool MoveNext()
         {
-            return Target.MoveNext();
+            return target.MoveNext();
         }
 
         public void Reset()
         {
-            Target.Reset();
+            target.Reset();
         }
 
         public void Dispose()
         {
-            var disposable = instance.CLRInstance as IDisposable;
-            if (disposable != null)
-            {
-                disposable.Dispose();
-            }
+            (target as IDisposable)?.Dispose();
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using ILRuntime.CLR.Method;
 using ILRuntime.CLR.TypeSystem;
-using ILRuntime.Runtime;
 using ILRuntime.Runtime.Intepreter;
 using ILRuntime.Runtime.Stack;
 using Mono.Cecil;
@@ -36,31 +35,14 @@ namespace ILRuntime.Runtime.Enviorment
             get { return debugService; }
         }
 
+        // Symbols are not read: stack traces are the CLR's (DebugService).
         public void LoadAssembly(Stream stream, Stream symbol, ISymbolReaderProvider symbolReader)
         {
-            var bytes = ReadAll(stream);
+            var ms = new MemoryStream();
+            stream.CopyTo(ms);
+            var bytes = ms.ToArray();
             var assembly = Assembly.Load(bytes);
-            ModuleDefinition module = null;
-            if (symbol != null)
-            {
-                try
-                {
-                    module = ModuleDefinition.ReadModule(new MemoryStream(bytes), new ReaderParameters(ReadingMode.Immediate)
-                    {
-                        ReadSymbols = true,
-                        SymbolStream = symbol,
-                        SymbolReaderProvider = symbolReader
-                    });
-                }
-                catch (Exception e)
-                {
-                    UnityEngine.Debug.LogWarning("Symbols not read, loading without them: " + e.Message);
-                }
-            }
-            if (module == null)
-            {
-                module = ModuleDefinition.ReadModule(new MemoryStream(bytes), new ReaderParameters(ReadingMode.Immediate));
-            }
+            var module = ModuleDefinition.ReadModule(new MemoryStream(bytes), new ReaderParameters(ReadingMode.Immediate));
             lock (types)
             {
                 foreach (var definition in module.GetTypes())
@@ -89,17 +71,6 @@ namespace ILRuntime.Runtime.Enviorment
                 }
             }
             var clrType = Type.GetType(fullName);
-            if (clrType == null)
-            {
-                foreach (var assembly in System.AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    clrType = assembly.GetType(fullName);
-                    if (clrType != null)
-                    {
-                        break;
-                    }
-                }
-            }
             return clrType == null ? null : GetType(clrType);
         }
 
@@ -130,7 +101,7 @@ namespace ILRuntime.Runtime.Enviorment
             var args = new object[parameters.Length];
             for (int i = 0; i < args.Length; i++)
             {
-                args[i] = parameters[i].ParameterType.CheckCLRTypes(p != null && i < p.Length ? p[i] : null);
+                args[i] = parameters[i].ParameterType.CheckCLRTypes(p[i]);
             }
             try
             {
@@ -154,10 +125,6 @@ namespace ILRuntime.Runtime.Enviorment
 
         public void RegisterValueTypeBinder(Type t, ValueTypeBinder binder)
         {
-            if (binder.CLRType != t)
-            {
-                throw new ArgumentException(binder.GetType().Name + " binds " + binder.CLRType + ", not " + t);
-            }
             valueTypeBinders[t] = binder;
         }
 
@@ -167,13 +134,6 @@ namespace ILRuntime.Runtime.Enviorment
             {
                 redirectMap[mi] = func;
             }
-        }
-
-        static byte[] ReadAll(Stream stream)
-        {
-            var ms = new MemoryStream();
-            stream.CopyTo(ms);
-            return ms.ToArray();
         }
     }
 }

@@ -15,14 +15,9 @@ namespace ILRuntime.Runtime.Enviorment
 
     public abstract class ValueTypeBinder
     {
-        public abstract Type CLRType { get; }
     }
 
     public abstract class ValueTypeBinder<T> : ValueTypeBinder where T : struct
     {
-        public override Type CLRType
-        {
-            get { return typeof(T); }
-        }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for ILRuntime's ILTypeInstance and ILIntepreter: an instance wraps the real object of the natively run module.
-using System;
 using System.Collections.Generic;
 using ILRuntime.CLR.TypeSystem;
 using ILRuntime.Runtime.Stack;
@@ -27,22 +26,6 @@ namespace ILRuntime.Runtime.Intepreter
         {
             get { return instance; }
         }
-
-        public override string ToString()
-        {
-            return instance.ToString();
-        }
-
-        public override bool Equals(object obj)
-        {
-            var other = obj as ILTypeInstance;
-            return instance.Equals(other != null ? other.instance : obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return instance.GetHashCode();
-        }
     }
 
     public unsafe class ILIntepreter
@@ -68,7 +51,6 @@ namespace ILRuntime.Runtime.Intepreter
         {
             esp->ObjectType = ObjectTypes.Null;
             esp->Value = 0;
-            esp->ValueLow = 0;
         }
 
         public static StackObject* PushObject(StackObject* esp, IList<object> mStack, object obj)

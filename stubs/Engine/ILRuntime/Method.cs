@@ -1,5 +1,4 @@
 // Stand-in for ILRuntime's IMethod and CLRMethod: a reflected method of the natively run module or of CLR code.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -19,7 +18,6 @@ namespace ILRuntime.CLR.Method
     {
         readonly AppDomain appdomain;
         readonly MethodInfo method;
-        List<IType> parameters;
 
         public CLRMethod(AppDomain appdomain, MethodInfo method)
         {
@@ -39,14 +37,7 @@ namespace ILRuntime.CLR.Method
 
         public List<IType> Parameters
         {
-            get
-            {
-                if (parameters == null)
-                {
-                    parameters = method.GetParameters().Select(p => appdomain.GetType(p.ParameterType)).ToList();
-                }
-                return parameters;
-            }
+            get { return method.GetParameters().Select(p => appdomain.GetType(p.ParameterType)).ToList(); }
         }
 
         public IType[] GenericArguments

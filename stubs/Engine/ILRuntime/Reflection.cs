@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using ILRuntime.Runtime;
-using ILRuntime.Runtime.Intepreter;
 
 namespace ILRuntime.Reflection
 {

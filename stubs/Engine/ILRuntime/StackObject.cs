@@ -1,5 +1,4 @@
 // Stand-in for ILRuntime's StackObject: one slot of an evaluation stack (primitives inline, objects as an index into the managed stack).
-using System;
 using System.Collections.Generic;
 using AppDomain = ILRuntime.Runtime.Enviorment.AppDomain;
 
@@ -9,9 +8,6 @@ namespace ILRuntime.Runtime.Stack
     {
         Null,
         Integer,
-        Long,
-        Float,
-        Double,
         Object
     }
 
@@ -19,7 +15,6 @@ namespace ILRuntime.Runtime.Stack
     {
         public ObjectTypes ObjectType;
         public int Value;
-        public int ValueLow;
 
         public static unsafe object ToObject(StackObject* esp, AppDomain appdomain, IList<object> mStack)
         {
@@ -27,12 +22,6 @@ namespace ILRuntime.Runtime.Stack
             {
                 case ObjectTypes.Integer:
                     return esp->Value;
-                case ObjectTypes.Long:
-                    return *(long*)&esp->Value;
-                case ObjectTypes.Float:
-                    return *(float*)&esp->Value;
-                case ObjectTypes.Double:
-                    return *(double*)&esp->Value;
                 case ObjectTypes.Object:
                     return mStack[esp->Value];
                 default:

@@ -9,18 +9,18 @@ namespace Lean.Touch
     {
         public static Vector2 GetScreenDelta(List<LeanFinger> fingers)
         {
-            if (fingers == null || fingers.Count == 0)
+            if (fingers.Count == 0)
             {
                 return Vector2.zero;
             }
             return Average(fingers, false) - Average(fingers, true);
         }
 
-        // Change of the fingers' mean distance from their centre since last frame, times the mouse wheel's zoom.
+        // Mean finger spread now / last frame, times the wheel's zoom.
         public static float GetPinchScale(List<LeanFinger> fingers, float wheelSensitivity)
         {
             var scale = 1f;
-            if (fingers != null && fingers.Count >= 2)
+            if (fingers.Count >= 2)
             {
                 var distance = Spread(fingers, Average(fingers, false), false);
                 var lastDistance = Spread(fingers, Average(fingers, true), true);
@@ -43,10 +43,10 @@ namespace Lean.Touch
             return scale > 0f ? 1f / scale : 1f;
         }
 
-        // Mean change of each finger's angle around the centre since last frame.
+        // Mean change of each finger's angle around the centre.
         public static float GetTwistRadians(List<LeanFinger> fingers)
         {
-            if (fingers == null || fingers.Count < 2)
+            if (fingers.Count < 2)
             {
                 return 0f;
             }
@@ -78,10 +78,6 @@ namespace Lean.Touch
 
         static Vector2 Average(List<LeanFinger> fingers, bool last)
         {
-            if (fingers == null || fingers.Count == 0)
-            {
-                return Vector2.zero;
-            }
             float x = 0f, y = 0f;
             foreach (var finger in fingers)
             {

@@ -19,26 +19,15 @@ namespace Lean.Touch
         public static event Action<LeanFinger> OnFingerSwipe;
         public static event Action<List<LeanFinger>> OnGesture;
 
-        // Longest press (seconds) that still counts as a tap, and the longest gap between taps of one TapCount.
+        // Longest press (s) that is a tap, and longest gap between taps of one TapCount.
         public float TapThreshold = 0.2f;
-        // Pixels a press may move and still be a tap; a quick press moving further is a swipe.
+        // Pixels a tap may move; a quick press moving further is a swipe.
         public float SwipeThreshold = 50f;
 
-        // No GUI is hit-tested in this engine, so ignoreGuiFingers never removes a finger.
+        // Callers pass (true, 0, null): no GUI is hit-tested here, and no count or selectable is required.
         public static List<LeanFinger> GetFingers(bool ignoreGuiFingers, int requiredFingerCount, LeanSelectable requiredSelectable)
         {
-            var fingers = new List<LeanFinger>();
-            if (requiredSelectable != null && requiredSelectable.SelectingFinger != null)
-            {
-                fingers.Add(requiredSelectable.SelectingFinger);
-                return fingers;
-            }
-            fingers.AddRange(Fingers);
-            if (requiredFingerCount > 0 && fingers.Count != requiredFingerCount)
-            {
-                return null;
-            }
-            return fingers;
+            return new List<LeanFinger>(Fingers);
         }
 
         void Update()
@@ -158,6 +147,5 @@ namespace Lean.Touch
 
     public class LeanSelectable : MonoBehaviour
     {
-        public LeanFinger SelectingFinger;
     }
 }

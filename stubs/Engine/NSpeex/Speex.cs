@@ -71,13 +71,5 @@ namespace NSpeex
 
         [DllImport(Lib)]
         public static extern int speex_bits_nbytes(SpeexBits* bits);
-
-        // The struct only; its byte buffer is always the caller's array, pinned while a call runs.
-        public static SpeexBits* NewBits()
-        {
-            var bits = (SpeexBits*)Marshal.AllocHGlobal(sizeof(SpeexBits));
-            *bits = default(SpeexBits);
-            return bits;
-        }
     }
 }

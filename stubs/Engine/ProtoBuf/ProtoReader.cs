@@ -10,7 +10,6 @@ namespace ProtoBuf
         Variant = 0,
         Fixed64 = 1,
         String = 2,
-        StartGroup = 3,
         EndGroup = 4,
         Fixed32 = 5
     }
@@ -24,11 +23,6 @@ namespace ProtoBuf
         public ProtoReader(Stream source)
         {
             this.source = source;
-        }
-
-        public WireType WireType
-        {
-            get { return wireType; }
         }
 
         public int ReadFieldHeader()
@@ -52,108 +46,28 @@ namespace ProtoBuf
             return fieldNumber;
         }
 
-        public long ReadInt64()
+        public int ReadInt32()
         {
             switch (wireType)
             {
                 case WireType.Variant:
-                    return (long)ReadVarint();
+                    return checked((int)(long)ReadVarint());
                 case WireType.Fixed32:
                     return BitConverter.ToInt32(ReadRaw(4), 0);
                 case WireType.Fixed64:
-                    return BitConverter.ToInt64(ReadRaw(8), 0);
+                    return checked((int)BitConverter.ToInt64(ReadRaw(8), 0));
                 default:
                     throw WireTypeError();
             }
         }
 
-        public int ReadInt32()
-        {
-            return checked((int)ReadInt64());
-        }
-
-        public uint ReadUInt32()
-        {
-            switch (wireType)
-            {
-                case WireType.Variant:
-                    return checked((uint)ReadVarint());
-                case WireType.Fixed32:
-                    return BitConverter.ToUInt32(ReadRaw(4), 0);
-                case WireType.Fixed64:
-                    return checked((uint)BitConverter.ToUInt64(ReadRaw(8), 0));
-                default:
-                    throw WireTypeError();
-            }
-        }
-
-        public bool ReadBoolean()
-        {
-            return ReadUInt32() != 0;
-        }
-
-        public double ReadDouble()
-        {
-            switch (wireType)
-            {
-                case WireType.Fixed32:
-                    return BitConverter.ToSingle(ReadRaw(4), 0);
-                case WireType.Fixed64:
-                    return BitConverter.ToDouble(ReadRaw(8), 0);
-                default:
-                    throw WireTypeError();
-            }
-        }
-
-        public float ReadSingle()
-        {
-            return (float)ReadDouble();
-        }
-
-        public byte[] ReadBytes()
+        public string ReadString()
         {
             if (wireType != WireType.String)
             {
                 throw WireTypeError();
             }
-            return ReadRaw(checked((int)ReadVarint()));
-        }
-
-        public string ReadString()
-        {
-            return Encoding.UTF8.GetString(ReadBytes());
-        }
-
-        public void SkipField()
-        {
-            switch (wireType)
-            {
-                case WireType.Variant:
-                    ReadVarint();
-                    break;
-                case WireType.Fixed32:
-                    ReadRaw(4);
-                    break;
-                case WireType.Fixed64:
-                    ReadRaw(8);
-                    break;
-                case WireType.String:
-                    ReadRaw(checked((int)ReadVarint()));
-                    break;
-                case WireType.StartGroup:
-                    var group = fieldNumber;
-                    while (ReadFieldHeader() > 0)
-                    {
-                        SkipField();
-                    }
-                    if (wireType != WireType.EndGroup || fieldNumber != group)
-                    {
-                        throw new InvalidDataException("Unexpected end of group " + group);
-                    }
-                    break;
-                default:
-                    throw WireTypeError();
-            }
+            return Encoding.UTF8.GetString(ReadRaw(checked((int)ReadVarint())));
         }
 
         public void Dispose()
@@ -183,16 +97,7 @@ namespace ProtoBuf
         byte[] ReadRaw(int count)
         {
             var buffer = new byte[count];
-            var read = 0;
-            while (read < count)
-            {
-                var n = source.Read(buffer, read, count - read);
-                if (n <= 0)
-                {
-                    throw new EndOfStreamException();
-                }
-                read += n;
-            }
+            source.ReadExactly(buffer);
             return buffer;
         }
 

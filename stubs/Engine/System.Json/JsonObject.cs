@@ -1,5 +1,4 @@
 // Stand-in for System.Json's JsonObject (the Mono/Silverlight System.Json library is not on .NET 10).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
@@ -10,25 +9,15 @@ namespace System.Json
     {
         readonly Dictionary<string, JsonValue> map = new Dictionary<string, JsonValue>();
 
-        public override int Count
-        {
-            get { return map.Count; }
-        }
-
         public override JsonValue this[string key]
         {
             get { return map[key]; }
             set { map[key] = value; }
         }
 
-        public override bool ContainsKey(string key)
+        public bool ContainsKey(string key)
         {
             return map.ContainsKey(key);
-        }
-
-        public void Add(string key, JsonValue value)
-        {
-            map.Add(key, value);
         }
 
         public IEnumerator<KeyValuePair<string, JsonValue>> GetEnumerator()

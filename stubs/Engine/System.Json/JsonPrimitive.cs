@@ -1,5 +1,4 @@
 // Stand-in for System.Json's JsonPrimitive (the Mono/Silverlight System.Json library is not on .NET 10).
-using System;
 using System.Globalization;
 using System.Text;
 
@@ -21,14 +20,7 @@ namespace System.Json
 
         public JsonPrimitive(long value)
         {
-            if (value >= int.MinValue && value <= int.MaxValue)
-            {
-                this.value = (int)value;
-            }
-            else
-            {
-                this.value = value;
-            }
+            this.value = value;
         }
 
         public JsonPrimitive(double value)
@@ -48,21 +40,12 @@ namespace System.Json
 
         public override string ToString()
         {
-            var s = value as string;
-            if (s != null)
-            {
-                return s;
-            }
-            return base.ToString();
+            return value as string ?? base.ToString();
         }
 
         internal override void Write(StringBuilder sb)
         {
-            if (value == null)
-            {
-                sb.Append("null");
-            }
-            else if (value is string)
+            if (value is string)
             {
                 WriteString(sb, (string)value);
             }

@@ -1,5 +1,4 @@
 // Stand-in for System.Json's JsonValue (the Mono/Silverlight System.Json library is not on .NET 10).
-using System;
 using System.Globalization;
 using System.Text;
 
@@ -7,26 +6,10 @@ namespace System.Json
 {
     public abstract class JsonValue
     {
-        public virtual int Count
-        {
-            get { throw new InvalidOperationException(GetType().Name + " has no Count"); }
-        }
-
         public virtual JsonValue this[string key]
         {
             get { throw new InvalidOperationException(GetType().Name + " has no string indexer"); }
             set { throw new InvalidOperationException(GetType().Name + " has no string indexer"); }
-        }
-
-        public virtual JsonValue this[int index]
-        {
-            get { throw new InvalidOperationException(GetType().Name + " has no int indexer"); }
-            set { throw new InvalidOperationException(GetType().Name + " has no int indexer"); }
-        }
-
-        public virtual bool ContainsKey(string key)
-        {
-            throw new InvalidOperationException(GetType().Name + " has no keys");
         }
 
         public override string ToString()
@@ -62,8 +45,6 @@ namespace System.Json
                     case '\n': sb.Append("\\n"); break;
                     case '\r': sb.Append("\\r"); break;
                     case '\t': sb.Append("\\t"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\f': sb.Append("\\f"); break;
                     default:
                         if (c < ' ')
                         {
@@ -85,12 +66,7 @@ namespace System.Json
             {
                 throw new ArgumentNullException("value");
             }
-            var primitive = value as JsonPrimitive;
-            if (primitive == null)
-            {
-                throw new InvalidCastException("Cannot cast " + value.GetType().Name + " to a primitive value");
-            }
-            return primitive.Value;
+            return ((JsonPrimitive)value).Value;
         }
 
         public static explicit operator int(JsonValue value)
@@ -98,24 +74,9 @@ namespace System.Json
             return Convert.ToInt32(PrimitiveValue(value), CultureInfo.InvariantCulture);
         }
 
-        public static explicit operator long(JsonValue value)
-        {
-            return Convert.ToInt64(PrimitiveValue(value), CultureInfo.InvariantCulture);
-        }
-
         public static explicit operator bool(JsonValue value)
         {
             return Convert.ToBoolean(PrimitiveValue(value), CultureInfo.InvariantCulture);
-        }
-
-        public static explicit operator double(JsonValue value)
-        {
-            return Convert.ToDouble(PrimitiveValue(value), CultureInfo.InvariantCulture);
-        }
-
-        public static explicit operator float(JsonValue value)
-        {
-            return Convert.ToSingle(PrimitiveValue(value), CultureInfo.InvariantCulture);
         }
 
         public static explicit operator string(JsonValue value)
@@ -125,31 +86,6 @@ namespace System.Json
                 return null;
             }
             return Convert.ToString(PrimitiveValue(value), CultureInfo.InvariantCulture);
-        }
-
-        public static implicit operator JsonValue(string value)
-        {
-            return new JsonPrimitive(value);
-        }
-
-        public static implicit operator JsonValue(int value)
-        {
-            return new JsonPrimitive(value);
-        }
-
-        public static implicit operator JsonValue(long value)
-        {
-            return new JsonPrimitive(value);
-        }
-
-        public static implicit operator JsonValue(double value)
-        {
-            return new JsonPrimitive(value);
-        }
-
-        public static implicit operator JsonValue(bool value)
-        {
-            return new JsonPrimitive(value);
         }
     }
 }

@@ -15,16 +15,7 @@ namespace TMPro
         public virtual string text
         {
             get { return m_Text; }
-            set
-            {
-                string newText = value ?? string.Empty;
-                if (newText == m_Text)
-                {
-                    return;
-                }
-                m_Text = newText;
-                Print(this, m_Text);
-            }
+            set { SetText(this, ref m_Text, value); }
         }
     }
 

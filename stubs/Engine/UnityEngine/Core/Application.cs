@@ -8,9 +8,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
@@ -19,9 +16,7 @@ namespace UnityEngine
 
     public enum ThreadPriority
     {
-        Low = 0,
         BelowNormal = 1,
-        Normal = 2,
         High = 4
     }
 
@@ -146,7 +141,7 @@ namespace UnityEngine
         }
     }
 
-    // Kept as JSON (key -> [type, value]) in <persistentDataPath>/PlayerPrefs.json, written on every change.
+    // Kept as JSON (key -> [type, value]) under persistentDataPath, written on every change.
     public static class PlayerPrefs
     {
         static readonly object gate = new object();
@@ -223,34 +218,13 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteKey(string key)
+        static void Save()
         {
-            lock (gate)
-            {
-                Values().Remove(key);
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                Values().Clear();
-                Save();
-            }
-        }
-
-        public static void Save()
-        {
-            lock (gate)
-            {
-                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values()));
-            }
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values()));
         }
     }
 
-    // Android Java bridge: there is no Java VM on this platform, so it fails as Unity's does off Android.
+    // No Java VM here: fails as Unity's does off Android.
     public class AndroidJavaObject : IDisposable
     {
         protected AndroidJavaObject()
@@ -258,10 +232,6 @@ namespace UnityEngine
             throw NotHere();
         }
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            throw NotHere();
-        }
 
         public void Call(string methodName, params object[] args)
         {

@@ -75,7 +75,7 @@ namespace UnityEngine
         }
     }
 
-    // A bundle is a zip archive; an asset is an entry found by its full name or its file name without extension.
+    // A zip archive; an asset is an entry found by full name or by file name without extension.
     public class AssetBundle : Object
     {
         readonly Dictionary<string, byte[]> entries = new Dictionary<string, byte[]>();
@@ -87,27 +87,11 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
-            return Open(binary, string.Empty);
-        }
-
-        public static AssetBundle LoadFromFile(string path)
-        {
-            if (!File.Exists(path))
-            {
-                Debug.LogError("Unable to open archive file: " + path);
-                return null;
-            }
-            return Open(File.ReadAllBytes(path), Path.GetFileName(path));
-        }
-
-        static AssetBundle Open(byte[] data, string name)
-        {
             try
             {
-                using (var zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+                using (var zip = new ZipArchive(new MemoryStream(binary), ZipArchiveMode.Read))
                 {
                     var bundle = new AssetBundle();
-                    bundle.name = name;
                     foreach (ZipArchiveEntry entry in zip.Entries)
                     {
                         if (entry.Name.Length == 0)
@@ -126,18 +110,14 @@ namespace UnityEngine
             }
             catch (Exception e) when (e is InvalidDataException || e is ArgumentException)
             {
-                Debug.LogError("Failed to read data for the AssetBundle '" + name + "'.");
+                Debug.LogError("Failed to read data for the AssetBundle.");
                 return null;
             }
         }
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            return (T)LoadAsset(name, typeof(T));
-        }
-
-        public Object LoadAsset(string name, Type type)
-        {
+            Type type = typeof(T);
             foreach (KeyValuePair<string, byte[]> entry in entries)
             {
                 string shortName = Path.GetFileNameWithoutExtension(entry.Key);
@@ -149,13 +129,13 @@ namespace UnityEngine
                 Object asset;
                 if (assets.TryGetValue(key, out asset) && asset != null)
                 {
-                    return asset;
+                    return (T)asset;
                 }
                 asset = Assets.Create(type, shortName, Path.GetExtension(entry.Key), entry.Value);
                 if (asset != null)
                 {
                     assets[key] = asset;
-                    return asset;
+                    return (T)asset;
                 }
             }
             return null;
@@ -180,8 +160,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
-        // Builds an asset of the wanted type from a file's bytes: prefab JSON, image, or text.
-        internal static Object Create(Type wanted, string name, string extension, byte[] bytes)
+                internal static Object Create(Type wanted, string name, string extension, byte[] bytes)
         {
             extension = extension.ToLowerInvariant();
             Object asset = null;

@@ -39,17 +39,11 @@ namespace UnityEngine
         public string tag
         {
             get { return go.tag; }
-            set { go.tag = value; }
         }
 
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -60,11 +54,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return go.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return go.GetComponentsInChildren<T>(includeInactive);
         }
 
         internal override void DestroyNow()
@@ -210,17 +199,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in EngineLoop.coroutines)
-            {
-                if (co.owner == this && co.root == routine)
-                {
-                    co.done = true;
-                }
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in EngineLoop.coroutines)
@@ -246,7 +224,7 @@ namespace UnityEngine
         }
     }
 
-    // Finds and calls the engine messages (Awake, Update, ...) a script declares, public or not.
+    // Calls the engine messages (Awake, Update, ...) a script declares, public or not.
     static class Messages
     {
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();

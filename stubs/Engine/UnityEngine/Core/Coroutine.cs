@@ -100,17 +100,12 @@ namespace UnityEngine
         {
             get { return check(); }
         }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
+
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal bool atEndOfFrame;
@@ -121,11 +116,11 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
+
             stack.Push(routine);
         }
 
-        // Checked after Update: true when what the routine last yielded is over (never in the frame it was yielded).
+        // True when what was last yielded is over (never in the frame it was yielded).
         internal bool Ready()
         {
             if (Time.frameCount <= waitFrame)

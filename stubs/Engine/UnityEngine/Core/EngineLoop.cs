@@ -50,7 +50,7 @@ namespace UnityEngine
             }
         }
 
-        // The device stand-in: the app loses or regains focus / is paused or resumed.
+        // The device stand-in: focus lost or regained, app paused or resumed.
         public static void SetFocus(bool focus)
         {
             Broadcast("OnApplicationFocus", focus);
@@ -61,8 +61,7 @@ namespace UnityEngine
             Broadcast("OnApplicationPause", paused);
         }
 
-        // The first thread that touches the engine (and then the thread that runs frames) is the main thread;
-        // the loop's SynchronizationContext goes there unless that thread already has another one.
+        // The first thread touching the engine, then the one running frames, gets the loop's context.
         internal static void Attach(bool force = false)
         {
             if (force || (SynchronizationContext.Current == null && (loopThread == null || loopThread == Thread.CurrentThread)))
@@ -229,7 +228,6 @@ namespace UnityEngine
             }
             catch (Exception)
             {
-                // stdin closed or unreadable: the loop just gets no more commands
             }
         }
 
@@ -265,7 +263,7 @@ namespace UnityEngine
             }
         }
 
-        // Continuations posted here (await on the loop thread) run at the start of the next frame.
+        // Posted continuations run at the start of the next frame.
         sealed class LoopContext : SynchronizationContext
         {
             readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> queue = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
@@ -273,35 +271,6 @@ namespace UnityEngine
             public override void Post(SendOrPostCallback d, object state)
             {
                 queue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
-            }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (OnLoopThread)
-                {
-                    d(state);
-                    return;
-                }
-                using (var finished = new ManualResetEventSlim())
-                {
-                    Post(s =>
-                    {
-                        try
-                        {
-                            d(s);
-                        }
-                        finally
-                        {
-                            finished.Set();
-                        }
-                    }, state);
-                    finished.Wait();
-                }
-            }
-
-            public override SynchronizationContext CreateCopy()
-            {
-                return this;
             }
 
             internal void RunPending()
@@ -332,17 +301,11 @@ namespace UnityEngine
         internal static bool inFixedStep;
 
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
         public static float deltaTime
         {
-            get { return inFixedStep ? fixedDeltaTime : delta; }
-        }
-
-        public static float unscaledDeltaTime
-        {
-            get { return unscaledDelta; }
+            get { return inFixedStep ? 0.02f : delta; }
         }
 
         public static float time
@@ -377,12 +340,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
 
-        public static int touchCount
-        {
-            get { return 0; }
-        }
-
-        // The input device stand-in: where the pointer is and whether the left button is held.
+        // The input device stand-in: pointer position and left button held.
         public static void SetMouse(Vector3 position, bool button0)
         {
             mousePosition = position;
@@ -397,11 +355,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return button == 0 && held && !previousHeld;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && !held && previousHeld;
         }
 
         internal static void BeginFrame()

@@ -7,7 +7,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        // A template (prefab asset, or a clone being built) is outside the scene: no messages, never active.
+        // A template (prefab asset or clone being built) is outside the scene.
         internal bool template;
         internal bool activeSelfField = true;
 
@@ -20,14 +20,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false)
         {
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         internal GameObject(string name, bool template)
@@ -85,7 +77,7 @@ namespace UnityEngine
             }
         }
 
-        // Sends Awake/OnEnable or OnDisable down the part of the tree whose activeInHierarchy just changed.
+        // Sends Awake/OnEnable or OnDisable down the subtree whose activeInHierarchy changed.
         internal static void Propagate(GameObject go, bool active)
         {
             foreach (Component c in go.components.ToArray())
@@ -258,18 +250,6 @@ namespace UnityEngine
             {
                 Collect(child.gameObject, includeInactive, found);
             }
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in EngineLoop.objects.ToArray())
-            {
-                if (go.name == name && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
         }
 
         internal override void DestroyNow()

@@ -10,8 +10,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
         DontSave = 52,
         HideAndDontSave = 61
     }
@@ -59,11 +57,6 @@ namespace UnityEngine
         {
             get { return objectName; }
             set { objectName = value; }
-        }
-
-        public int GetInstanceID()
-        {
-            return id;
         }
 
         public override string ToString()
@@ -128,7 +121,7 @@ namespace UnityEngine
             }
         }
 
-        // Scenes are never unloaded here, so every object already survives.
+        // Scenes are never unloaded here.
         public static void DontDestroyOnLoad(Object target)
         {
         }
@@ -157,47 +150,15 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent);
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Clone(original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent);
-        }
-
-        static Object Clone(Object original, Transform parent)
+        public static GameObject Instantiate(GameObject original)
         {
             if (original == null)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject source = original as GameObject;
-            if (source == null && original is Component)
-            {
-                source = ((Component)original).gameObject;
-            }
-            if (source == null)
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.id = Interlocked.Increment(ref nextId);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            GameObject clone = CloneTree(source, map);
-            clone.name = source.name + "(Clone)";
+            GameObject clone = CloneTree(original, map);
+            clone.name = original.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
             {
                 if (pair.Key is Component && !(pair.Key is Transform))
@@ -205,12 +166,8 @@ namespace UnityEngine
                     Serialization.CopyFields((Component)pair.Key, (Component)pair.Value, map);
                 }
             }
-            if (parent != null)
-            {
-                clone.transform.SetParent(parent, false);
-            }
             clone.GoLive();
-            return map[original];
+            return clone;
         }
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
@@ -245,7 +202,7 @@ namespace UnityEngine
         }
     }
 
-    // What Unity's serializer does to component fields: fills empty collections and events, copies on Instantiate.
+    // Like Unity's serializer: fills empty collections and events, copies fields on Instantiate.
     static class Serialization
     {
         static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Bounds (engine not available here).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -18,19 +17,16 @@ namespace UnityEngine
         public Vector3 center
         {
             get { return m_Center; }
-            set { m_Center = value; }
         }
 
         public Vector3 size
         {
             get { return m_Extents * 2f; }
-            set { m_Extents = value * 0.5f; }
         }
 
         public Vector3 extents
         {
             get { return m_Extents; }
-            set { m_Extents = value; }
         }
 
         public Vector3 min
@@ -54,27 +50,12 @@ namespace UnityEngine
             SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         }
 
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
         public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        public bool IntersectRay(Ray ray, out float distance)
         {
             float tNear;
             float tFar;
             int axis;
-            bool hit = Slabs(ray.origin, ray.direction, min, max, out tNear, out tFar, out axis);
-            distance = hit ? tNear : 0f;
-            return hit;
+            return Slabs(ray.origin, ray.direction, min, max, out tNear, out tFar, out axis);
         }
 
         internal static bool Slabs(Vector3 origin, Vector3 dir, Vector3 lo, Vector3 hi, out float tNear, out float tFar, out int nearAxis)
@@ -112,11 +93,6 @@ namespace UnityEngine
                 }
             }
             return tFar >= 0f;
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
         }
     }
 }

@@ -3,14 +3,6 @@ namespace UnityEngine
 {
     public abstract class Collider : Component
     {
-        bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
-
         public abstract Bounds bounds { get; }
 
         internal abstract bool RaycastLocal(Ray ray, float maxDistance, ref RaycastHit hitInfo);
@@ -54,17 +46,9 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 n = Vector3.zero;
-            n[axis] = ld[axis] > 0f ? -1f : 1f;
-            Vector3 wn = new Vector3(
-                w2l.m00 * n.x + w2l.m10 * n.y + w2l.m20 * n.z,
-                w2l.m01 * n.x + w2l.m11 * n.y + w2l.m21 * n.z,
-                w2l.m02 * n.x + w2l.m12 * n.y + w2l.m22 * n.z);
             hitInfo.collider = this;
             hitInfo.distance = tNear;
             hitInfo.point = ray.GetPoint(tNear);
-            hitInfo.normal = wn.normalized;
-            hitInfo.triangleIndex = -1;
             return true;
         }
     }
@@ -163,12 +147,9 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 ta = world[tris[bestTri * 3]];
             hitInfo.collider = this;
             hitInfo.distance = best;
             hitInfo.point = ray.GetPoint(best);
-            hitInfo.normal = Vector3.Cross(world[tris[bestTri * 3 + 1]] - ta, world[tris[bestTri * 3 + 2]] - ta).normalized;
-            hitInfo.triangleIndex = bestTri;
             return true;
         }
     }

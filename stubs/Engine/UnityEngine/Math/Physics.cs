@@ -14,7 +14,7 @@ namespace UnityEngine
             List<Collider> result = new List<Collider>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
-                if (c != null && c.enabled && c.gameObject.activeInHierarchy && ((1 << c.gameObject.layer) & layerMask) != 0)
+                if (c != null && c.gameObject.activeInHierarchy && ((1 << c.gameObject.layer) & layerMask) != 0)
                 {
                     result.Add(c);
                 }
@@ -75,7 +75,7 @@ namespace UnityEngine
             return false;
         }
 
-        // Distance from the segment a-b to the box [lo, hi]; convex along the segment, so a ternary search finds its minimum.
+        // Convex along the segment, so a ternary search finds the minimum.
         static float SegmentBoxDistance(Vector3 a, Vector3 b, Vector3 lo, Vector3 hi)
         {
             Vector3 ab = b - a;

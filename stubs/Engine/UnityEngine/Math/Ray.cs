@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Ray and RaycastHit (engine not available here).
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Ray
@@ -17,32 +15,23 @@ namespace UnityEngine
         public Vector3 origin
         {
             get { return m_Origin; }
-            set { m_Origin = value; }
         }
 
         public Vector3 direction
         {
             get { return m_Direction; }
-            set { m_Direction = value.normalized; }
         }
 
         public Vector3 GetPoint(float distance)
         {
             return m_Origin + m_Direction * distance;
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
-        }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public int triangleIndex { get; set; }
         public Collider collider { get; set; }
 
         public Transform transform

@@ -106,11 +106,5 @@ namespace UnityEngine
             m_Playing = true;
             m_Clock.Restart();
         }
-
-        public void Stop()
-        {
-            m_Playing = false;
-            m_Clock.Reset();
-        }
     }
 }

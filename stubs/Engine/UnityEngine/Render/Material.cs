@@ -30,12 +30,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         T Get<T>(string name)
         {
             object value;
@@ -44,8 +38,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
-        public void SetColor(string name, Color value) { m_Properties[name] = value; }
-        public Color GetColor(string name) { return Get<Color>(name); }
+
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name); }
     }

@@ -9,20 +9,6 @@ namespace UnityEngine
         Vector3[] m_Normals = new Vector3[0];
         Bounds m_Bounds;
 
-        public Mesh()
-        {
-        }
-
-        internal Mesh(Mesh source)
-        {
-            name = source.name + " Instance";
-            m_Vertices = (Vector3[])source.m_Vertices.Clone();
-            m_Triangles = (int[])source.m_Triangles.Clone();
-            m_Colors = (Color[])source.m_Colors.Clone();
-            m_Normals = (Vector3[])source.m_Normals.Clone();
-            m_Bounds = source.m_Bounds;
-        }
-
         public Vector3[] vertices
         {
             get { return (Vector3[])m_Vertices.Clone(); }

@@ -4,11 +4,7 @@ namespace UnityEngine.AI
     public enum NavMeshBuildSourceShape
     {
         Mesh = 0,
-        Terrain = 1,
-        Box = 2,
-        Sphere = 3,
-        Capsule = 4,
-        ModifierBox = 5
+        Box = 2
     }
 
     public struct NavMeshBuildSource

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Texture, Texture2D and Sprite (engine not available here): image bytes kept, size read from the PNG/JPEG header.
+// Stand-in for Unity's UnityEngine.Texture, Texture2D and Sprite (engine not available here): size read from the PNG/JPEG header.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -19,15 +19,11 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        byte[] m_ImageData;
-
         public Texture2D(int width, int height)
         {
             m_Width = width;
             m_Height = height;
         }
-
-        internal byte[] ImageBytes { get { return m_ImageData; } }
 
         public bool LoadImage(byte[] data)
         {
@@ -37,17 +33,11 @@ namespace UnityEngine
             {
                 m_Width = 8;
                 m_Height = 8;
-                m_ImageData = null;
                 return false;
             }
             m_Width = w;
             m_Height = h;
-            m_ImageData = (byte[])data.Clone();
             return true;
-        }
-
-        public void Apply()
-        {
         }
 
         static int BigEndian(byte[] d, int offset, int count)

@@ -21,15 +21,6 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void Remove(Delegate call)
-        {
-            int index = m_Listeners.FindLastIndex(d => d.Equals(call));
-            if (index >= 0)
-            {
-                m_Listeners.RemoveAt(index);
-            }
-        }
-
         protected Delegate[] Calls()
         {
             return m_Listeners.ToArray();
@@ -49,11 +40,6 @@ namespace UnityEngine.Events
             Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate call in Calls())
@@ -69,11 +55,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
         }
 
         public void Invoke(T0 arg0)

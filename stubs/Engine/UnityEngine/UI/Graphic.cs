@@ -7,28 +7,24 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
-        Color m_Color = Color.white;
-
-        public virtual Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
+        public virtual Color color { get; set; } = Color.white;
 
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
         }
 
-        public virtual void SetNativeSize()
+        // Sets a UI text; an active object prints it when it changes.
+        internal static void SetText(Component owner, ref string field, string value)
         {
-        }
-
-        internal static void Print(Component owner, string text)
-        {
-            if (owner.gameObject.activeInHierarchy)
+            value = value ?? string.Empty;
+            if (value != field)
             {
-                Console.WriteLine("[" + owner.gameObject.name + "] " + text);
+                field = value;
+                if (owner.gameObject.activeInHierarchy)
+                {
+                    Console.WriteLine("[" + owner.gameObject.name + "] " + value);
+                }
             }
         }
     }
@@ -44,16 +40,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return m_Text; }
-            set
-            {
-                string newText = value ?? string.Empty;
-                if (newText == m_Text)
-                {
-                    return;
-                }
-                m_Text = newText;
-                Print(this, m_Text);
-            }
+            set { SetText(this, ref m_Text, value); }
         }
     }
 
@@ -65,7 +52,7 @@ namespace UnityEngine.UI
     {
         public Texture texture { get; set; }
 
-        public override void SetNativeSize()
+        public void SetNativeSize()
         {
             if (texture != null)
             {

@@ -8,15 +8,9 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
-
-        public virtual bool IsInteractable()
-        {
-            return interactable;
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -27,22 +21,19 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+            if (IsActive())
             {
-                return;
+                onClick.Invoke();
             }
-            onClick.Invoke();
         }
 
         public static bool Click(string name)
         {
             foreach (Button button in Object.FindObjectsOfType<Button>())
             {
-                if (button != null && button.gameObject.name == name && button.gameObject.activeInHierarchy && button.IsActive() && button.IsInteractable())
+                if (button.gameObject.name == name && button.IsActive())
                 {
-                    PointerEventData data = new PointerEventData(EventSystem.current);
-                    data.button = PointerEventData.InputButton.Left;
-                    button.OnPointerClick(data);
+                    button.OnPointerClick(new PointerEventData(null));
                     return true;
                 }
             }
@@ -52,48 +43,16 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
-        float m_MinValue;
-        float m_MaxValue = 1f;
         float m_Value;
-
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
 
         public virtual float value
         {
             get { return m_Value; }
-            set { Set(value); }
-        }
-
-        void Set(float input)
-        {
-            float newValue = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_Value == newValue)
-            {
-                return;
-            }
-            m_Value = newValue;
-            onValueChanged.Invoke(newValue);
+            set { m_Value = Mathf.Clamp(value, 0f, 1f); }
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -120,11 +79,10 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+            if (IsActive())
             {
-                return;
+                isOn = !isOn;
             }
-            isOn = !isOn;
         }
     }
 }

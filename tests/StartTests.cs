@@ -13,9 +13,12 @@ public class StartTests : EngineTest
     {
         StartServer();
         WriteDebugConfig();
-        Program.CreateScene();
+        var app = Program.CreateScene();
 
         Assert.True(RunUntilOutput("[downloadListInfo]"));
+        app.AddDelayAction(() => Button.Click("cancelButton"));
+        UnityEngine.EngineLoop.RunFrames(2);
+        Assert.Contains("GameApplication OnApplicationQuit", Output);
         Assert.True(Button.Click("downloadButton"));
         Assert.True(RunUntilOutput("Pong"));
 

@@ -48,10 +48,5 @@ namespace GridMap
         {
             return !a.Equals(b);
         }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ", " + z + ")";
-        }
     }
 }

@@ -12,7 +12,6 @@ namespace GridMap
         public byte Z;
         public byte Height;
         public bool Available;
-        public MoveType MoveType;
 
         public int Top
         {
@@ -43,7 +42,6 @@ namespace GridMap
             Z = data.Z;
             Height = data.Height;
             Available = data.Available;
-            MoveType = data.MoveType;
             OriginColor = data.Color;
             UpRect.Color = data.Color;
         }

@@ -182,7 +182,7 @@ public class FileSpec
                 serverVersionText.text = "升级版本:" + GameApplication.Instance.showPublishVersion;
             }
             else
-                serverVersionText.text = "升级版本:" + (++GameApplication.Instance.ClientVersion);
+                serverVersionText.text = "升级版本:" + (GameApplication.Instance.ClientVersion + 1);
             cacheText = contentRoot.FindChildByName("CacheText").GetComponent<Text>();
             buttonsRoot = downloadRoot.FindChildByName("buttonsRoot");
             downloadListInfo = buttonsRoot.FindChildByName("downloadListInfo").GetComponent<Text>();
@@ -235,7 +235,6 @@ public class FileSpec
             string resourceListZipURL = Path.Combine(ResourceConstant.RemoteAssetBundleUrl, "RemoteResourceList.zip");
             HttpUtility.Request(resourceListZipURL, r =>
             {
-                FileHelp.SaveString("ResourceListMD5.txt", rlmd5);
                 try
                 {
                     var data = r.downloadHandler.data;
@@ -243,12 +242,14 @@ public class FileSpec
                     var bytes = data.DeCompress(0, data.Length);
                     Debugger.Log(() => "3=>" + bytes.Length);
                     FileHelp.SaveByte("RemoteResourceList.txt", bytes, 0, bytes.Length);
+                    FileHelp.SaveString("ResourceListMD5.txt", rlmd5);
                     ResourceListTextOnServer = Encoding.UTF8.GetString(bytes);
                     StartCoroutine(CheckFiles());
                 }
                 catch (Exception e)
                 {
                     Debugger.LogError(() => "TryDownloadRemoteResourceList error " + e.Message + e.StackTrace);
+                    GameApplication.Instance.ShowQuit("[" + resourceListZipURL + "]资源列表出错[" + e.Message + "],点击退出游戏!");
                 }
 
             },
@@ -385,7 +386,7 @@ public class FileSpec
                 var args = info.Split(',');
                 if (args.Length >= 2)
                 {
-                    var key = new FileSpec(args[0], args[1], args[2]);
+                    var key = new FileSpec(args[0], args[1], args.Length > 2 ? args[2] : "0");
                     if (!fileSpecCollection.ContainsKey(key.Name))
                     {
                         fileSpecCollection.Add(key.Name, key);

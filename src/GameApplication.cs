@@ -214,7 +214,8 @@ public class GameApplication : MonoBehaviour
         }
 #endif
         var p = await RunProcessAsync("wmic diskdrive get serialnumber");
-        var sn = p.StandardOutput.ReadToEnd();
+        var sn = p?.StandardOutput.ReadToEnd() ?? string.Empty;
+        p?.Dispose();
         HDID = sn.Replace("SerialNumber", string.Empty).Replace('\n', ' ').Replace('\r', ' ').Trim();
         GameUtility.Debugger.LogWarning(() => "HDID:" + HDID);
     }

@@ -443,9 +443,9 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
     }
 
     /// <summary>
-    /// Decodes the payload before dispatch. A missing handler throws here, whereas
-    /// InvokeScriptMethod only skips it. ParamObject is null for 0- and 3-parameter handlers, and
-    /// also when decoding failed.
+    /// Decodes the payload before dispatch. A missing handler or a failed decode throws here,
+    /// whereas InvokeScriptMethod only skips a missing handler. ParamObject is null for 0- and
+    /// 3-parameter handlers.
     /// </summary>
     public ProtoMessage GetProtoObject(int id, short opcode, byte[] data, int startIndex, int length)
     {
@@ -562,9 +562,10 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
                 }
                 catch (Exception e)
                 {
-                    // A decode failure is logged, not rethrown. The freshly created, partly filled
-                    // instance is returned, or null if instantiation itself failed.
+                    // A decode failure is logged and rethrown, so no message is built from a partly
+                    // filled instance.
                     Debugger.LogWarning(() => { return "parameterType: " + parameterType.FullName + " data:" + data.Length + " si:" + startIndex + " l:" + length + "    exception: " + e; }, 0);
+                    throw;
                 }
             }
             return paramterObject;
@@ -713,8 +714,8 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
             var dic = type.GetField(kv.Key, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             if (dic != null)
             {
-                // Each member is cast to JsonPrimitive, so the code expects flat values.
-                object val = ((JsonPrimitive)kv.Value).Value;
+                // Each member is read as a JsonPrimitive, so a JSON null, object or array gives null.
+                object val = (kv.Value as JsonPrimitive)?.Value;
 
                 try
                 {
@@ -742,9 +743,9 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
                     }
                     dic.SetValue(o, val);
                 }
-                catch
+                catch (Exception e)
                 {
-                    dic.SetValue(o, val);
+                    Debugger.LogWarning(() => { return kv.Key + " " + val + " " + e.Message; });
                 }
             }
         }

@@ -257,9 +257,9 @@ public class HotFixReflector : MonoBehaviour,IHotFixMain
                 FieldInfo info = type.GetField(c.Key, System.Reflection.BindingFlags.Default | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
                 if (info != null)
                 {
-                    // Every value is treated as a JSON primitive. A nested object or array makes
-                    // this cast null, and dereferencing it throws outside the try block below.
-                    object value = (c.Value as System.Json.JsonPrimitive).Value;
+                    // Every value is treated as a JSON primitive. A JSON null, nested object or
+                    // array gives a null value.
+                    object value = (c.Value as System.Json.JsonPrimitive)?.Value;
                     try
                     {
                         // Enum and bool fields are assigned without conversion, so the JSON value

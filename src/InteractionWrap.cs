@@ -67,6 +67,7 @@ public class InteractionWrap : MonoBehaviour
         {
             foreach (var interactionGroup in interactions)
             {
+                if (interactionGroup.items == null) continue;
                 foreach (var interactionItem in interactionGroup.items)
                 {
                     if (interactionItem.type == InteractionType.ActorChangeEquip)

@@ -25,7 +25,7 @@ public class NavMeshSourceTag : MonoBehaviour
 
     void OnDisable()
     {
-        BoxCollider m_BoxCollider = GetComponentInChildren<BoxCollider>();
+        BoxCollider m_BoxCollider = GetComponentInChildren<BoxCollider>(true);
         if (null != m_BoxCollider)
         {
             m_BoxColliders.Remove(m_BoxCollider);

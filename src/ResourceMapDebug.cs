@@ -130,14 +130,13 @@ public class ResourceMapDebug : MonoBehaviour
             if (spec.DownloadRequest != null)
             {
                 long max = (long)spec.DownloadRequest.downloadedBytes;
-                // Progress is turned into an integer before it is multiplied, so the logged byte
-                // count is either 0 or the full size.
-                long downloaded = (long)Mathf.Floor(IntUtility.ToInt(spec.DownloadRequest.downloadProgress) * max);
+                long downloaded = (long)Mathf.Floor(spec.DownloadRequest.downloadProgress * max);
                 Debug.Log("DownloadProgress " + downloaded + "/" + max + " " + spec.Name);
 
-                // The request is disposed once it has been logged; later reads of DownloadRequest
-                // by a cell refer to a disposed request.
+                // The request is disposed once it has been logged and dropped from the spec, so a
+                // cell's progress timer stops reading it.
                 spec.DownloadRequest.Dispose();
+                spec.DownloadRequest = null;
             }
             await ThreadUtility.Delay(2000);
         }

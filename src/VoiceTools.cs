@@ -67,17 +67,13 @@ public static class VoiceTools
         audioDataLength -= audioDataLength % nSpeexEncoder.FrameSize;
         var bytes = new byte[len];
         var encCount = nSpeexEncoder.Encode(audioDatas, 0, audioDataLength, bytes, 0, len);
-        if (encCount != 0)
-        {
-            var headerLength = BitConverter.GetBytes(audioDataLength);
-            var headerData = BitConverter.GetBytes(encCount + headerLength.Length);
-            var buffer = new byte[encCount + headerData.Length + headerLength.Length];
-            headerData.CopyTo(buffer, 0);
-            headerLength.CopyTo(buffer, headerData.Length);
-            Array.Copy(bytes, 0, buffer, headerData.Length + headerLength.Length, encCount);
-            return buffer;
-        }
-        return buf;
+        var headerLength = BitConverter.GetBytes(audioDataLength);
+        var headerData = BitConverter.GetBytes(encCount + headerLength.Length);
+        var buffer = new byte[encCount + headerData.Length + headerLength.Length];
+        headerData.CopyTo(buffer, 0);
+        headerLength.CopyTo(buffer, headerData.Length);
+        Array.Copy(bytes, 0, buffer, headerData.Length + headerLength.Length, encCount);
+        return buffer;
     }
 
     /// <summary>

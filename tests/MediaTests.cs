@@ -49,6 +49,8 @@ public class MediaTests : EngineTest
         var decoded = VoiceTools.DecodeSpeech(encoded);
         Assert.Equal(pcm.Length, decoded.Length);
         Assert.True(Power(decoded, 440) > 20 * Power(decoded, 1500));
+        var shorter = Enumerable.Repeat((byte)0xFF, 100).ToArray();
+        Assert.Empty(VoiceTools.DecodeSpeech(VoiceTools.EncodeSpeech(shorter, shorter.Length)));
 
         var clip = AudioClip.Create("c", 4, 1, 8000, false);
         clip.SetData(new[] { 0.001f, -0.001f, 0.5f, -0.5f }, 0);
@@ -83,7 +85,7 @@ public class MediaTests : EngineTest
         var gestures = host.AddComponent<GestureEventSystem>();
         var log = new List<string>();
         gestures.OnTap = e => log.Add("tap " + e.Selection.name);
-        gestures.OnDragBegin = e => log.Add("begin " + e.StartObject.name);
+        gestures.OnDragBegin = e => log.Add("begin " + e.StartObject.name + " " + e.FingerCount);
         gestures.OnDragMove = e => log.Add("move " + e.DeltaMove.x);
         gestures.OnDragEnd = e => log.Add("end");
         gestures.OnPinch = e => log.Add("pinch");
@@ -95,7 +97,7 @@ public class MediaTests : EngineTest
         EngineLoop.RunFrames(1);
         Input.SetMouse(centre + new Vector3(5, 0, 0), false);
         EngineLoop.RunFrames(1);
-        Assert.Equal("begin box", log[0]);
+        Assert.Equal("begin box 1", log[0]);
         Assert.Contains("move 5", log);
         Assert.Contains("end", log);
         Assert.Contains("tap box", log);

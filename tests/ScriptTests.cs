@@ -75,6 +75,7 @@ public class ScriptTests : EngineTest
         var wrap = new GameObject("wrap").AddComponent<InteractionWrap>();
         wrap.interactions = new[]
         {
+            new InteractionGroup(),
             new InteractionGroup { items = new[] { new InteractionItem { type = InteractionType.ActorSpeak } } },
             new InteractionGroup { items = new[] { new InteractionItem { type = InteractionType.ActorChangeEquip }, new InteractionItem { type = InteractionType.ShowPanel, param = "p" } } },
         };
@@ -86,7 +87,7 @@ public class ScriptTests : EngineTest
         wrap.StartExcute();
         Assert.Equal(new[] { 0 }, order);
         Assert.True(RunUntil(() => ended, 2));
-        Assert.Equal(new[] { 0, 1 }, order);
+        Assert.Equal(new[] { 0, 1, 2 }, order);
 
         Assert.True(wrap.HaveChangeEquip);
         Assert.False(wrap.HaveInteractionType(InteractionType.ObjectPlayAnimation));
@@ -192,6 +193,9 @@ public class ScriptTests : EngineTest
         var sources = new List<NavMeshBuildSource>();
         NavMeshSourceTag.Collect(ref sources);
         Assert.Equal(new Vector3(6, 2, 2), sources.Single(s => s.shape == NavMeshBuildSourceShape.Box).size);
+        box.SetActive(false);
+        NavMeshSourceTag.Collect(ref sources);
+        Assert.Empty(sources);
 
         var cast = new GameObject("cast");
         cast.AddComponent<BoxCollider>().size = new Vector3(4, 1, 6);

@@ -37,6 +37,26 @@ public class StartTests : EngineTest
     }
 
     [Fact]
+    public void BrokenListArchivePromptsAndTwoFieldListLinesAreRead()
+    {
+        StartServer(config => config.Replace("\"ShowPublishVersion\": 2,", ""));
+        string zip = Path.Combine(DataPath, "server", "cdn", "RemoteResourceList.zip");
+        byte[] archive = File.ReadAllBytes(zip);
+        File.WriteAllText(zip, "not a zip");
+        File.WriteAllText(CachePath("HotFixList.txt"), "notes/readme.txt,0123\n");
+        WriteDebugConfig();
+        Program.CreateScene();
+        Assert.True(RunUntilOutput("[startErrorText]"));
+        Assert.False(File.Exists(CachePath("ResourceListMD5.txt")));
+
+        File.WriteAllBytes(zip, archive);
+        DestroyScene();
+        var app = Program.CreateScene();
+        Assert.True(RunUntilOutput("[downloadListInfo]"));
+        Assert.Equal(1, app.ClientVersion);
+    }
+
+    [Fact]
     public void TooOldClientPromptsForTheUpdateUrl()
     {
         StartServer(config => config.Replace("\"MinClientVersion\": 1", "\"MinClientVersion\": 5"));
@@ -94,6 +114,9 @@ public class StartTests : EngineTest
         Assert.Equal(1.5f, Field("Speed"));
         Assert.Equal(2.0, Field("Score"));
         Assert.Equal(5L, Field("Gold"));
+        app.HotFix.DeserializeObject((System.Json.JsonObject)GameModel.Json.JsonSerializer.Deserialize("{\"Name\":null,\"Level\":4}"), info);
+        Assert.Null(Field("Name"));
+        Assert.Equal(4, Field("Level"));
         if (hotFixType == 1)
         {
             Assert.Equal(1600000000000L.ConvertFromTimestamp(), Field("Login"));

@@ -135,7 +135,7 @@ namespace GameModel
         {
             GetHitObject(finger, dragGestureEventData);
             dragGestureEventData.DeltaMove = finger.ScreenDelta;
-            dragGestureEventData.FingerCount = finger.TapCount;
+            dragGestureEventData.FingerCount = Lean.Touch.LeanTouch.GetFingers(true, 0, null).Count;
             return dragGestureEventData;
         }
 

@@ -107,7 +107,7 @@ namespace Game.Resource
         public string Name { get; private set; }
         public string MD5 { get; private set; }
         public long Length { get; private set; }
-        public UnityWebRequest DownloadRequest { get; private set; }
+        public UnityWebRequest DownloadRequest { get; set; }
 
         public string CachePath
         {

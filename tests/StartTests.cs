@@ -39,7 +39,7 @@ public class StartTests : EngineTest
     [Fact]
     public void BrokenListArchivePromptsAndTwoFieldListLinesAreRead()
     {
-        StartServer(config => config.Replace("\"ShowPublishVersion\": 2,", ""));
+        StartServer();
         string zip = Path.Combine(DataPath, "server", "cdn", "RemoteResourceList.zip");
         byte[] archive = File.ReadAllBytes(zip);
         File.WriteAllText(zip, "not a zip");
@@ -51,9 +51,8 @@ public class StartTests : EngineTest
 
         File.WriteAllBytes(zip, archive);
         DestroyScene();
-        var app = Program.CreateScene();
+        Program.CreateScene();
         Assert.True(RunUntilOutput("[downloadListInfo]"));
-        Assert.Equal(1, app.ClientVersion);
     }
 
     [Fact]

@@ -120,15 +120,15 @@ public class FileSpec
         /// <summary>
         /// 点停
         /// </summary>
-        private string dian = ".";
+        private string dots = ".";
         /// <summary>
         /// 下一个点出现等待时间
         /// </summary>
-        private float mytime = 0;
+        private float nextDotTime = 0;
         /// <summary>
         /// 点数计数
         /// </summary>
-        private int myT = 0;
+        private int dotCount = 0;
 
         public Text clientVersionText;
 
@@ -138,7 +138,7 @@ public class FileSpec
 
         string ResourceListTextOnServer;
 
-        private readonly Dictionary<string, FileSpec> fileSpecSever = new Dictionary<string, FileSpec>();
+        private readonly Dictionary<string, FileSpec> fileSpecServer = new Dictionary<string, FileSpec>();
         private readonly Dictionary<string, FileSpec> fileSpecClient = new Dictionary<string, FileSpec>();
 
         private enum CheckStatus
@@ -302,16 +302,16 @@ public class FileSpec
         private void OnBeginCheckFile(FileSpec fs)
         {
             const string s = ".";
-            if (dowloadStatusInfo != null) dowloadStatusInfo.text = "正在获取版本信息" + dian;
-            if (mytime < Time.time)
+            if (dowloadStatusInfo != null) dowloadStatusInfo.text = "正在获取版本信息" + dots;
+            if (nextDotTime < Time.time)
             {
-                mytime += 0.1f;
-                dian += s;
-                myT++;
-                if (myT > 4)
+                nextDotTime += 0.1f;
+                dots += s;
+                dotCount++;
+                if (dotCount > 4)
                 {
-                    myT = 0;
-                    dian = ".";
+                    dotCount = 0;
+                    dots = ".";
                 }
             }
         }
@@ -352,17 +352,15 @@ public class FileSpec
         }
 
 
-        private void FillFileSpecSever()
+        private void FillFileSpecServer()
         {
-            FillFileSpecCollection(ResourceListTextOnServer, fileSpecSever);
+            FillFileSpecCollection(ResourceListTextOnServer, fileSpecServer);
         }
 
 
         private void FillFileSpecClientByResourceList()
         {
-            string resourceListText = string.Empty;
-
-            resourceListText = FileHelp.ReadString("ResourceList.txt");
+            string resourceListText = FileHelp.ReadString("ResourceList.txt");
             FillFileSpecCollection(resourceListText, fileSpecClient);
         }
 
@@ -418,10 +416,10 @@ public class FileSpec
 
             FillFileSpecClient();
 
-            FillFileSpecSever();
+            FillFileSpecServer();
 
 
-            foreach (var file in fileSpecSever.Values)
+            foreach (var file in fileSpecServer.Values)
             {
                 if (NeedUpdateFile(file))
                 {
@@ -561,7 +559,7 @@ public class FileSpec
 
         private void DownloadFail(UnityWebRequest r)
         {
-            var str = "网络连接出错,下载失败!请点击重试..." + r.uri; ;
+            var str = "网络连接出错,下载失败!请点击重试..." + r.uri;
             GameApplication.Instance.ShowQuit(str, () =>
             {
                 GameApplication.Instance.startErrorRoot.SetActive(false);
@@ -584,11 +582,11 @@ public class FileSpec
             //更新客户端键值对信息
             if (!fileSpecClient.ContainsKey(fileName))
             {
-                fileSpecClient.Add(fileName, fileSpecSever[fileName]);
+                fileSpecClient.Add(fileName, fileSpecServer[fileName]);
             }
             else
             {
-                fileSpecClient[fileName] = fileSpecSever[fileName];
+                fileSpecClient[fileName] = fileSpecServer[fileName];
             }
             string localPath = ResourceConstant.AssetBundleCacheRoot + "/HotFixList.txt";
             string _md5flush = string.Empty;

@@ -515,22 +515,22 @@ public class GameApplication : MonoBehaviour
         return resourceLoader;
     }
 
-    void DeleteDictAndFiles(DirectoryInfo DictInfo, bool isRoot = true)
+    void DeleteDictAndFiles(DirectoryInfo directory, bool isRoot = true)
     {
-        FileInfo[] FilesInfo = DictInfo.GetFiles();
-        foreach (FileInfo file in FilesInfo)//删除该目录下的所有文件
+        FileInfo[] files = directory.GetFiles();
+        foreach (FileInfo file in files)//删除该目录下的所有文件
         {
             file.Delete();
         }
-        DirectoryInfo[] DictsInfo = DictInfo.GetDirectories();
-        foreach (DirectoryInfo dict in DictsInfo)
+        DirectoryInfo[] subdirectories = directory.GetDirectories();
+        foreach (DirectoryInfo subdirectory in subdirectories)
         {
-            DeleteDictAndFiles(dict, false);
+            DeleteDictAndFiles(subdirectory, false);
         }
-        FilesInfo = DictInfo.GetFiles();
-        DictsInfo = DictInfo.GetDirectories();
+        files = directory.GetFiles();
+        subdirectories = directory.GetDirectories();
         if (isRoot)
-            GameUtility.Debugger.Log(() => { return "DeleteDictAndFiles Over. left file:" + FilesInfo.Length + " direct:" + DictsInfo.Length; });
+            GameUtility.Debugger.Log(() => { return "DeleteDictAndFiles Over. left file:" + files.Length + " direct:" + subdirectories.Length; });
     }
 
     public void LogCallback(string condition, string stackTrace, LogType type)
@@ -715,11 +715,11 @@ public class GameApplication : MonoBehaviour
             var msg2show = $"当前客户端版本({_ClientVersionSource}-{ClientVersion})过低,请重新下载!";
             if (RemoteConfig.ContainsKey("NewVersionURL"))
             {
-                newVersionURL = (string)(RemoteConfig)["NewVersionURL"];
+                newVersionURL = (string)RemoteConfig["NewVersionURL"];
             }
             if (RemoteConfig.ContainsKey("NewVersionMessage"))
             {
-                msg2show = (string)(RemoteConfig)["NewVersionMessage"];
+                msg2show = (string)RemoteConfig["NewVersionMessage"];
             }
             if (string.IsNullOrEmpty(newVersionURL))
             {
@@ -1016,20 +1016,20 @@ public class GameApplication : MonoBehaviour
 
     void SceneSocketConnected()
     {
-        GameUtility.Debugger.Log(() => "SceneSocketConnected", GameUtility.DebugLevel.Error); ;
+        GameUtility.Debugger.Log(() => "SceneSocketConnected", GameUtility.DebugLevel.Error);
         if (OnSceneSocketConnected != null)
         {
-            GameUtility.Debugger.Log(() => "BeginOnSceneSocketConnected", GameUtility.DebugLevel.Error); ;
+            GameUtility.Debugger.Log(() => "BeginOnSceneSocketConnected", GameUtility.DebugLevel.Error);
             OnSceneSocketConnected();
         }
     }
 
     void SceneSocketConnectError(SocketError error)
     {
-        GameUtility.Debugger.LogError(() => "SceneSocketConnectError", GameUtility.DebugLevel.Error); ;
+        GameUtility.Debugger.LogError(() => "SceneSocketConnectError", GameUtility.DebugLevel.Error);
         if (OnSceneSocketConnectError != null)
         {
-            GameUtility.Debugger.LogError(() => "BeginSceneSocketConnectError", GameUtility.DebugLevel.Error); ;
+            GameUtility.Debugger.LogError(() => "BeginSceneSocketConnectError", GameUtility.DebugLevel.Error);
             OnSceneSocketConnectError((int)error, error.ToString());
         }
     }

@@ -375,7 +375,7 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
     {
         Initialize();
 
-        Debugger.Log(() => { return "LoadModule HotFixILRunTime.dll done."; }, 1);
+        Debugger.Log(() => { return "LoadModule HotFixILRunTime.dll done."; }, DebugLevel.Error);
         // Resolved once at startup. Every handler that GetMethod finds is looked up on this type,
         // so GetMethod must not run before StartGame.
         commandType = appdomain.GetType("GameModel.CommandHandle") as ILType;
@@ -400,16 +400,16 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
     {
         if (!methods.ContainsKey(opcode))
         {
-            var orcodeType = appdomain.GetType("Proto.GameModel.ClientMethod");
-            var protoType = orcodeType as ILType;
+            var opcodeType = appdomain.GetType("Proto.GameModel.ClientMethod");
+            var protoType = opcodeType as ILType;
             foreach (var field in protoType.StaticFieldDefinitions)
             {
                 if (field.HasConstant)
                 {
                     // Unboxing only succeeds when the constant is declared as a short. A constant
                     // of any other integer type throws InvalidCastException here.
-                    var hasConstant = (Int16)(field.Constant);
-                    if (hasConstant == opcode)
+                    var constant = (Int16)(field.Constant);
+                    if (constant == opcode)
                     {
                         var method = commandType.GetMethod(field.Name);
                         // A constant without a matching CommandHandle method is passed over, and
@@ -425,7 +425,7 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
         }
         if (!methods.ContainsKey(opcode))
         {
-            Debugger.LogError(() => { return "Can't find method of Opcode " + opcode; }, 1);
+            Debugger.LogError(() => { return "Can't find method of Opcode " + opcode; }, DebugLevel.Error);
             return null;
         }
         return methods[opcode];
@@ -462,7 +462,7 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
         // 100-byte message.
         if (data != null && data.Length > 1024)
         {
-            Debugger.LogWarning(() => { return "GetProtoObject " + mc.methodName + " cost " + (DateTime.Now - st).TotalMilliseconds + " ms l:" + length; }, 3);
+            Debugger.LogWarning(() => { return "GetProtoObject " + mc.methodName + " cost " + (DateTime.Now - st).TotalMilliseconds + " ms l:" + length; }, DebugLevel.Debug);
         }
         Debugger.Log(() => { return "End GetProtoObject " + opcode + " " + DateTime.Now.TimeOfDay; }, 6);
 
@@ -544,21 +544,20 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
 
         public object GetProtoObject(byte[] data, int startIndex, int length)
         {
-            object paramterObject = null;
+            object parameterObject = null;
             if (method.ParameterCount == 1)
             {
                 try
                 {
-                    IType paramterType = method.Parameters[0];
                     // A fresh instance is created per message, so decoded objects are never shared
                     // between messages.
-                    paramterObject = appdomain.Instantiate(paramterType.FullName);
+                    parameterObject = appdomain.Instantiate(parameterType.FullName);
                     readParamArray[0] = data;
                     readParamArray[1] = startIndex;
                     readParamArray[2] = length;
                     // ReadFrom fills the instance in place. Its return value is ignored.
-                    appdomain.Invoke(readMethod, paramterObject, readParamArray);
-                    return paramterObject;
+                    appdomain.Invoke(readMethod, parameterObject, readParamArray);
+                    return parameterObject;
                 }
                 catch (Exception e)
                 {
@@ -568,7 +567,7 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
                     throw;
                 }
             }
-            return paramterObject;
+            return parameterObject;
         }
 
         public void Invoke(ProtoMessage pm)
@@ -711,8 +710,8 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
 
         foreach (var kv in jo)
         {
-            var dic = type.GetField(kv.Key, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            if (dic != null)
+            var field = type.GetField(kv.Key, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            if (field != null)
             {
                 // Each member is read as a JsonPrimitive, so a JSON null, object or array gives null.
                 object val = (kv.Value as JsonPrimitive)?.Value;
@@ -723,14 +722,14 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
                     {
                         // Enum, bool, int and string values are assigned exactly as the JSON
                         // primitive holds them, with no conversion.
-                        if (dic.FieldType.IsEnum || dic.FieldType == typeof(bool) || dic.FieldType == typeof(int) || dic.FieldType == typeof(string))
+                        if (field.FieldType.IsEnum || field.FieldType == typeof(bool) || field.FieldType == typeof(int) || field.FieldType == typeof(string))
                         {
                         }
-                        else if (dic.FieldType == typeof(double))
+                        else if (field.FieldType == typeof(double))
                         {
                             val = Convert.ToDouble(val);
                         }
-                        else if (dic.FieldType == typeof(float))
+                        else if (field.FieldType == typeof(float))
                         {
                             val = Convert.ToSingle(val);
                         }
@@ -738,10 +737,10 @@ public partial class HotFixILRunTime : MonoBehaviour,IHotFixMain
                         {
                             // Other field types, such as long, go through Convert.ChangeType. For
                             // example, a boxed int 5 becomes a long 5.
-                            val = Convert.ChangeType(val, dic.FieldType);
+                            val = Convert.ChangeType(val, field.FieldType);
                         }
                     }
-                    dic.SetValue(o, val);
+                    field.SetValue(o, val);
                 }
                 catch (Exception e)
                 {

@@ -17,7 +17,7 @@ public class CreateMeshColider : MonoBehaviour
         for (int i = 0; i < count; i++)
         {
             var child = tf.GetChild(i);
-            var br = child.gameObject.AddComponent<MeshCollider>();
+            child.gameObject.AddComponent<MeshCollider>();
             if (child.transform.childCount > 0)
             {
                 SetChildColider(child.transform);

@@ -21,7 +21,7 @@ public class DynamicResourceManagerTest : MonoBehaviour
     {
         try
         {
-            GameUtility.Debugger.debugLevel = 5;
+            GameUtility.Debugger.debugLevel = GameUtility.DebugLevel.Verbose;
             // With auto off, nothing runs until Right or Error is called.
             if (auto)
             {

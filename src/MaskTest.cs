@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MaskTest : MonoBehaviour
 {
-    private float shisProcess = 0;
+    private float progress = 0;
     public float Speed = 1;
     // Start is called before the first frame update
     void Start()
@@ -14,12 +14,12 @@ public class MaskTest : MonoBehaviour
     void Update()
     {
         // Progress climbs from 0 toward 1 at Speed per second, then wraps to 0.
-        shisProcess += Speed * Time.deltaTime;
-        if(shisProcess >= 1)
+        progress += Speed * Time.deltaTime;
+        if(progress >= 1)
         {
-            shisProcess = 0;
+            progress = 0;
         }
-        gameObject.GetComponent<Renderer>().material.SetFloat("_Progress",shisProcess);
+        gameObject.GetComponent<Renderer>().material.SetFloat("_Progress",progress);
     }
 
 }

@@ -16,19 +16,19 @@ public class NavMeshSourceTag : MonoBehaviour
 
     void OnEnable()
     {
-        BoxCollider m_BoxCollider = GetComponentInChildren<BoxCollider>();
-        if (null != m_BoxCollider)
+        BoxCollider boxCollider = GetComponentInChildren<BoxCollider>();
+        if (null != boxCollider)
         {
-            m_BoxColliders.Add(m_BoxCollider);
+            m_BoxColliders.Add(boxCollider);
         }
     }
 
     void OnDisable()
     {
-        BoxCollider m_BoxCollider = GetComponentInChildren<BoxCollider>(true);
-        if (null != m_BoxCollider)
+        BoxCollider boxCollider = GetComponentInChildren<BoxCollider>(true);
+        if (null != boxCollider)
         {
-            m_BoxColliders.Remove(m_BoxCollider);
+            m_BoxColliders.Remove(boxCollider);
         }
     }
 
@@ -65,8 +65,8 @@ public class NavMeshSourceTag : MonoBehaviour
 
         for (int i = 0; i < m_BoxColliders.Count; i++)
         {
-            var mf = m_BoxColliders[i];
-            if (mf == null)
+            var box = m_BoxColliders[i];
+            if (box == null)
             {
                 continue;
             }
@@ -74,14 +74,14 @@ public class NavMeshSourceTag : MonoBehaviour
 
             var s = new NavMeshBuildSource();
             s.shape =  NavMeshBuildSourceShape.Box;
-            s.component = mf;
+            s.component = box;
 
             // Box sources get world center and rotation with unit scale, so scale goes into size.
             // Abs keeps mirrored axes positive: size 2 at scale -3 gives 6.
-            var size = mf.transform.TransformPoint(mf.center);
-            var lossyScale = mf.transform.lossyScale;
-            var lossySize = new Vector3(mf.size.x * Mathf.Abs(lossyScale.x), mf.size.y * Mathf.Abs(lossyScale.y), mf.size.z * Mathf.Abs(lossyScale.z));
-            s.transform = Matrix4x4.TRS(size, mf.transform.rotation, Vector3.one);
+            var center = box.transform.TransformPoint(box.center);
+            var lossyScale = box.transform.lossyScale;
+            var lossySize = new Vector3(box.size.x * Mathf.Abs(lossyScale.x), box.size.y * Mathf.Abs(lossyScale.y), box.size.z * Mathf.Abs(lossyScale.z));
+            s.transform = Matrix4x4.TRS(center, box.transform.rotation, Vector3.one);
             s.size = lossySize;
             s.area = 0;
 

@@ -52,7 +52,7 @@ public class ResourceMapDebug : MonoBehaviour
         int cachedCount = 0;
         int totalCount = ResourceMap.Instance.AssetSpecs.Count;
         long totalLen = 0;
-        long mayCachedLen = 0;
+        long uncachedLen = 0;
         foreach (var item in array)
         {
             var g = new DelayLoadGrid.GridItem();
@@ -60,7 +60,7 @@ public class ResourceMapDebug : MonoBehaviour
             g.Name = "item" + item.Name;
             // The cell is not kept here; it stays reachable through the delegates it assigns on
             // the grid item.
-            ResourceMapCell cell = new ResourceMapCell(g, item);
+            new ResourceMapCell(g, item);
             if (item.IsCached)
             {
                 cachedCount++;
@@ -68,7 +68,7 @@ public class ResourceMapDebug : MonoBehaviour
             else
             {
                 // Bytes still to fetch: only assets not yet cached are counted.
-                mayCachedLen += item.Length;
+                uncachedLen += item.Length;
             }
             totalLen += item.Length;
         }
@@ -77,10 +77,10 @@ public class ResourceMapDebug : MonoBehaviour
         string s = "TC:" + totalCount;
         // Sizes are shown in KB with thousands grouping, for example 2,097,152 bytes gives
         // "002,048KB".
-        s += "\nTB:" + ((float)totalLen / 1024f).ToString("000,000") + "KB";
+        s += "\nTB:" + (totalLen / 1024f).ToString("000,000") + "KB";
         s += "\n";
         s += "\nUC:" + (totalCount - cachedCount);
-        s += "\nUB:" + ((float)mayCachedLen / 1024f).ToString("000,000") + "KB";
+        s += "\nUB:" + (uncachedLen / 1024f).ToString("000,000") + "KB";
         summaryText.text = s;
     }
 
@@ -94,20 +94,20 @@ public class ResourceMapDebug : MonoBehaviour
         int cachedCount = 0;
         int totalCount = ResourceMap.Instance.AssetSpecs.Count;
         long totalLen = 0;
-        long mayCachedLen = 0;
+        long uncachedLen = 0;
         foreach (var item in array)
         {
             var g = new DelayLoadGrid.GridItem();
             all.Add(g);
             g.Name = "item" + item.Name;
-            ResourceMapCell cell = new ResourceMapCell(g, item);
+            new ResourceMapCell(g, item);
             if (item.IsCached)
             {
                 cachedCount++;
             }
             else
             {
-                mayCachedLen += item.Length;
+                uncachedLen += item.Length;
             }
             totalLen += item.Length;
 
@@ -191,7 +191,7 @@ public class ResourceMapCell
         nameText.text = Data.Name;
         sourceText.text = Data.Source.ToString();
         contentText.text = Data.MD5;
-        lengthText.text = ((float)Data.Length / 1024f).ToString("0.00") + " KB";
+        lengthText.text = (Data.Length / 1024f).ToString("0.00") + " KB";
         // White means cached and red means not cached.
         statusImage.color = Data.IsCached ? Color.white : Color.red;
 

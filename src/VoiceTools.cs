@@ -85,18 +85,18 @@ public static class VoiceTools
         var headerData = new byte[4];
         var headerAudioLength = new byte[4];
 
-        var bufLength = new byte[buf.Length - 8];
+        var encodedData = new byte[buf.Length - 8];
 
-        Array.Copy(buf, 0, headerAudioLength, 0, 4);
-        Array.Copy(buf, 4, headerData, 0, 4);
-        Array.Copy(buf, 8, bufLength, 0, buf.Length - 8);
+        Array.Copy(buf, 0, headerData, 0, 4);
+        Array.Copy(buf, 4, headerAudioLength, 0, 4);
+        Array.Copy(buf, 8, encodedData, 0, buf.Length - 8);
 
 
-        var audioDecCount = BitConverter.ToInt32(headerData, 0);
-        var audioDataLength = BitConverter.ToInt32(headerAudioLength, 0);
+        var audioDecCount = BitConverter.ToInt32(headerAudioLength, 0);
+        var dataLength = BitConverter.ToInt32(headerData, 0);
 
         var outBuffer = new short[audioDecCount];
-        var decCount = nSpeexDecoder.Decode(bufLength, 0, bufLength.Length, outBuffer, 0, false);
+        var decCount = nSpeexDecoder.Decode(encodedData, 0, encodedData.Length, outBuffer, 0, false);
 
         var buffer = new byte[audioDecCount * 2];
         for (int i = 0; i < outBuffer.Length; i++)
@@ -146,8 +146,7 @@ public static class VoiceTools
                 intData = -rescaleFactor;
             }
             var shortData = (Int16)(intData);
-            byte[] byteArr = new byte[2];
-            byteArr = BitConverter.GetBytes(shortData);
+            byte[] byteArr = BitConverter.GetBytes(shortData);
             buffer[i * 2] = byteArr[0];
             buffer[i * 2 + 1] = byteArr[1];
         }

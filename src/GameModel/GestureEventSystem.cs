@@ -104,8 +104,7 @@ namespace GameModel
             // With no camera passed, Lean Touch falls back to its default camera.
             Ray ray = finger.GetRay(null);
 
-            RaycastHit hit;
-            hit = new RaycastHit();
+            RaycastHit hit = new RaycastHit();
             if (Physics.Raycast(ray, out hit, Mathf.Infinity, mask))
             {
                 GameObject go = hit.transform.gameObject;
